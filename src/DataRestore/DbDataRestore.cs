@@ -1,0 +1,341 @@
+using Torritix.DordeTor.Client.AutoObjectMapper;
+using Torritix.DordeTor.Client.DataStore;
+using Torritix.DordeTor.Client.DomainModel;
+using Torritix.DordeTor.Client.DomainModel.Notification;
+using Torritix.DordeTor.Client.Plugin.Notification.Entities;
+using Torritix.DordeTor.Client.Plugin.Notification.Interfaces;
+using Torritix.DordeTor.Client.Plugin.Notification.Models;
+using Torritix.DordeTor.Client.Logger;
+using Torritix.DordeTor.Client.NotificationDatabaseUpgrade.Notification;
+using Torritix.DordeTor.Client.NotificationDatabaseUpgrade.Notification.Entities;
+using Torritix.DordeTor.Client.SecurityHelper;
+using Torritix.DordeTor.Client.Utilities;
+using AppSettings = Torritix.DordeTor.Client.NotificationDatabaseUpgrade.Notification.Entities.AppSettings;
+using System.Runtime.Versioning;
+
+namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
+{
+    [SupportedOSPlatform("windows")]
+    public class DbDataRestore
+    {
+        private readonly ILogger _logger = LogManager.GetLogger(typeof(DbDataRestore));
+        private readonly EncryptionDecryption EncryptionDecryption = new();
+
+        private IUnitOfWork<DataAccessService> UnitOfWorkNftDb { get; set; }
+        private IUnitOfWork<NotificationDBUpgrade> UnitOfWorkOldDb { get; set; }
+        private IDynamicCodeExecutor DynamicCodeExecutor { get; set; }
+        private IDataAccessService DataAccessService { get; set; }
+        private Models.Globals Globals { get; set; }
+        private string InbuiltPath { get; set; } = string.Empty;
+        private string InBuiltCSXFileName { get; set; }
+        private string InBuiltCardCsxFileName { get; set; }
+
+        public DbDataRestore(Models.Globals globals, INotificationHelper notificationHelper)
+        {
+            Globals = globals;
+
+            var (file, cardFileName) = notificationHelper.DependentPluginObject.PolicyManager.GetWacAndCardFileNameAsync().GetAsyncResult(false);
+
+            InBuiltCSXFileName = file;
+            InBuiltCardCsxFileName = cardFileName;
+        }
+
+        /// <summary>
+        /// Main Db upgrade method here it start the db upgrade to new DB otherwise not performing any tasks. 
+        /// </summary>
+        /// <param name="dynamicCodeExecutor"></param>
+        /// <param name="globals"></param>
+        /// <param name="csxPath"></param>
+        /// <param name="dataAccessService"></param>
+        /// <param name="notificationDBUpgrade"></param>
+        /// <returns></returns>
+        public bool FullPackageDBUpgrade(IDynamicCodeExecutor dynamicCodeExecutor, Models.Globals globals, string csxPath, IDataAccessService dataAccessService, INotificationDBUpgrade notificationDBUpgrade)
+        {
+            try
+            {
+                _logger.Info($"starting the upgrade");
+                UnitOfWorkNftDb = dataAccessService.UnitOfWork; /// here it create the new database migration as we know we are executing the next
+                /// version 
+                DynamicCodeExecutor = dynamicCodeExecutor;
+                InbuiltPath = csxPath;
+                Globals = globals;
+                DataAccessService = dataAccessService;
+
+                UnitOfWorkOldDb = notificationDBUpgrade.StartDbUpgrade(); /// here only starting connection to the old datastore
+                AppSettingsDBUpgrade();
+                AddOnNotificationUpgrade();
+                NotificationUpgrade();
+                DisposeOldDb();
+                DeleteOldDb();
+                return true;
+
+
+            }
+            catch (Exception e)
+            {
+                _logger.Error($"Exception in the db upgrade {e.Message}");
+                return false;
+            }
+
+
+        }
+
+
+        /// <summary>
+        /// Perform AppSettings Db Upgrade.
+        /// </summary>
+        private void AppSettingsDBUpgrade()
+        {
+            try
+            {
+
+                _logger.Info($"App settings started");
+                UnitOfWorkOldDb.BeginTransaction();
+                List<AppSettings> appSettings = UnitOfWorkOldDb.Repository<AppSettings>().Read()?.ToList<AppSettings>();
+                
+                UnitOfWorkOldDb.CommitTransaction();
+                
+                if (appSettings != null && appSettings.Count !=0)
+                {
+                    _logger.Info($"data found");
+                    
+                    // dclient key check
+                    var key = appSettings.FirstOrDefault(x => x.Key == EAppSetting.DClientKey.ToString()).Value;
+
+                    /// here running foreach on app setting than check it is the dclient key if yes skip it, otherwise
+                    /// decrypt if needed and save
+                    foreach (AppSettings appSetting in appSettings)
+                    {
+
+
+                        if (appSetting.Key != EAppSetting.DClientKey.ToString()) /// verify dclient key exist or not
+                        {
+
+
+                            if (appSetting.IsEncrypted)
+                            {
+                                appSetting.Value = EncryptionDecryption.DecryptString(appSetting.Value, key);
+                            }
+
+                            if (Enum.TryParse(appSetting.Key, out EAppSetting appSettingEnum))
+                            {
+                                DataAccessService.SaveAppSettingValue(appSettingEnum, appSetting.Value, appSetting.IsEncrypted);
+                            }
+                        }
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                _logger.Error($"Exception occurred while fetching old DB AppSettings: {ex.Message}");
+                _logger.Debug(ex.StackTrace);
+                UnitOfWorkOldDb.RollbackTransaction();
+            }
+        }
+
+        /// <summary>
+        /// this addonnotification is Db model of the old db lik eagent.Entities
+        /// here we perfomr the only addonnotification definition upgrade 
+        /// </summary>
+        public void AddOnNotificationUpgrade()
+        {
+            try
+            {
+                _logger.Info($"doing for addon definistion");
+                UnitOfWorkOldDb.BeginTransaction();
+                List<NotificationDatabaseUpgrade.Notification.Entities.AddOnNotification> addonDefArr = UnitOfWorkOldDb.Repository<NotificationDatabaseUpgrade.Notification.Entities.AddOnNotification>().Read().ToList();
+                UnitOfWorkOldDb.CommitTransaction();
+                
+                
+                if (addonDefArr != null)
+                {
+                    _logger.Info("found data");
+
+                    UnitOfWorkNftDb.BeginTransaction();
+                    foreach (NotificationDatabaseUpgrade.Notification.Entities.AddOnNotification item in addonDefArr)
+                    {
+                        Entities.AddOnNotification entities = new Entities.AddOnNotification();
+                        item.CopyTo(entities);
+                       
+                        UnitOfWorkNftDb.Repository<Entities.AddOnNotification>().Create(entities);
+                    }
+                    UnitOfWorkNftDb.CommitTransaction();
+                    _logger.Info("All done for add on def");
+                }
+
+            }
+            catch (Exception ex)
+            {
+                _logger.Error($"Exception occurred while AddOnNotificationUpgrade DbUpgrade: {ex.Message}");
+                _logger.Debug(ex.StackTrace);
+                UnitOfWorkNftDb.RollbackTransaction();
+                UnitOfWorkOldDb.RollbackTransaction();
+            }
+
+        }
+
+        /// <summary>
+        /// Notificationupgrade method TOP perform the  notification upgrade from Db
+        /// </summary>
+        public void NotificationUpgrade()
+        {
+            try
+            {
+                _logger.Info($"Notification db upgrade method");
+                UnitOfWorkOldDb.BeginTransaction();
+                List<NotificationDatabaseUpgrade.Notification.Entities.NotificationDetails> notificationArr = UnitOfWorkOldDb.Repository<NotificationDatabaseUpgrade.Notification.Entities.NotificationDetails>().Read().ToList();
+                UnitOfWorkOldDb.CommitTransaction();
+
+                if (notificationArr != null)
+                {
+                    _logger.Info($"daat found {notificationArr.Count}");
+                    foreach (NotificationDatabaseUpgrade.Notification.Entities.NotificationDetails item in notificationArr)
+                    {
+                        _logger.Info($"{item.NotificationType} and {item.NotificationTypeId}");
+
+                        NotificationBehavior nftobj = null;
+
+                        // here we check only Notification type becouse we only have the one type of the nft only but code have
+                        // 18 different
+                        if (item.NotificationType == NotificationType.DordeTor.ToString())
+                        {
+                            string actionPath = Path.Combine(InbuiltPath, InBuiltCSXFileName);
+                            nftobj = DynamicCodeExecutor.ExecuteNotificationScriptAsync(actionPath, Globals, item.Name, item.AdditionalId).ConfigureAwait(false).GetAwaiter().GetResult();
+                        }
+                        else
+                        {
+                            string actionPath = FolderPath.GetFolderPath(EFeaurePath.TorritixNotifications, Globals.InstallDetails?.ProgramDataDir);
+
+                            Globals.Action = new() { NextMethodToExecute = "NotificationBehavior" };
+
+                            string NotificationCode = Path.Combine(actionPath, item.NotificationTypeId, PluginConstant.CodeFileName); ;
+
+                            if (!File.Exists(NotificationCode))
+                            {
+                                continue;
+                            }
+                            nftobj = DynamicCodeExecutor.ExecuteCodeAsync(NotificationCode, Globals).ConfigureAwait(false).GetAwaiter().GetResult() as NotificationBehavior;
+                        }
+
+                        if (Enum.TryParse(item.Status, out ENotificationStatus poststaus))
+                        {
+                            nftobj.Status = poststaus;
+                        }
+                        nftobj.CreatedTime = item.CreatedTime.ConvertToSystemDateTimeFromUnixTimeStamp();
+                        nftobj.ModifiedDate = item.ModifiedTime.ConvertToSystemDateTimeFromUnixTimeStamp();
+                        long? queueid = DataAccessService.SaveNotificationQueue(nftobj);
+                        nftobj.QueueId = queueid.GetValueOrDefault();
+
+                        HandleTakeOver(nftobj, queueid);
+
+                        HandleCardInfoAsync(nftobj).ConfigureAwait(false).GetAwaiter().GetResult();
+                        /// here we update the data value to New Db for dashboard display
+                        _logger.Info($"card and take over done now updating");
+                        DataAccessService.UpdateNotificationQueueStatus(queueid.GetValueOrDefault(), nftobj.Status, item.IsClicked, item.IsShownToUser);
+                        DataAccessService.UpdateNotificationStatus(queueid.GetValueOrDefault(), nftobj.Status, item.AdditionalId);
+                        _logger.Info($"All done for nft {nftobj.NotificationTypeId}");
+
+                    }
+                    _logger.Info($"All done for db upgrade");
+                }
+            }
+            catch (Exception ex)
+            {
+                _logger.Error($"Exception occurred while NotificationUpgrade DbUpgrade: {ex.Message}");
+                _logger.Debug(ex.StackTrace);
+                UnitOfWorkOldDb.RollbackTransaction();
+            }
+        }
+
+        private void HandleTakeOver(NotificationBehavior nftobj, long? queueid)
+        {
+            if (nftobj.IsTakeOver)
+            {
+                if (queueid > 0)
+                {
+                    UnitOfWorkOldDb.BeginTransaction();
+                    TakeOverNotification takeoverObj = UnitOfWorkOldDb.Repository<TakeOverNotification>().Read().FirstOrDefault(x => x.QueueId == nftobj.QueueId);
+                    UnitOfWorkOldDb.CommitTransaction();
+                    if (takeoverObj != null)
+                    {
+                        _logger.Debug("Saving Takeover notification details while pushing WAC notification");
+                        if (Enum.TryParse(takeoverObj.ActionTaken, out EActionTaken actionTaken))
+                        {
+                            var details = new TakeOverNotificationDetails
+                            {
+                                NotificationId = nftobj.NotificationTypeId,
+                                Category = nftobj.Category,
+                                NotificationType = nftobj.NotificationType,
+                                ActionTaken = actionTaken,
+                                Priority = nftobj.Priority
+                            };
+                            DataAccessService.SaveTakeOverNotificationDetails(details, "");
+                            DataAccessService.UpdateTakeoverStatusByQueueId(queueid.GetValueOrDefault(), details.ActionTaken);
+                        }
+                    }
+                }
+            }
+        }
+
+        private async Task HandleCardInfoAsync(NotificationBehavior nftobj)
+        {
+            if (nftobj.IsCard)
+            {
+                CardDetails cardDetails = new CardDetails();
+
+                if (nftobj.NotificationType == NotificationType.DordeTor)
+                {
+                    var cardfilePath = Path.Combine(InbuiltPath, InBuiltCardCsxFileName);
+
+                    _logger.Debug("Saving Card Details while pushing WAC notification");
+                    cardDetails = await DynamicCodeExecutor.CardDetailsScriptAsync(cardfilePath, Globals, nftobj.Name, nftobj.AdditionalId);
+                }
+                else
+                {
+                    _logger.Info($"saving card for add on");
+                    string actionPath = FolderPath.GetFolderPath(EFeaurePath.TorritixNotifications, Globals.InstallDetails?.ProgramDataDir);
+                    Globals.Action = new() { NextMethodToExecute = "CardDetails" };
+
+                    string NotificationCode = Path.Combine(actionPath, nftobj.NotificationTypeId, PluginConstant.CodeFileName);
+
+                    CardDetails card = await DynamicCodeExecutor.ExecuteCodeAsync(NotificationCode, Globals) as CardDetails;
+                    cardDetails.AdditionalData = card?.AdditionalData;
+                }
+                _logger.Info($"all done for card");
+                cardDetails.QueueId = nftobj.QueueId;
+                DataAccessService.SaveCardDetails(cardDetails);
+            }
+        }
+
+
+        /// <summary>
+        /// Delete the OldDB
+        /// </summary>
+        public void DeleteOldDb()
+        {
+            try
+            {
+                string folderName = "DordeTorDbBackup";
+
+                string folderpath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), folderName, "NotificationManager.db");
+                if (File.Exists(folderpath))
+                {
+                    File.Delete(folderpath);
+                }
+            }
+            catch (Exception ex)
+            {
+                _logger.Info($"unable to cleanup OldDB with message : {ex.Message}");
+            }
+
+        }
+
+        /// <summary>
+        /// to dispose the old Db.
+        /// </summary>
+        private void DisposeOldDb()
+        {
+            UnitOfWorkOldDb.DisposeUnitOfWork();
+        }
+    }
+}
