@@ -12,6 +12,7 @@ using Torritix.DordeTor.Client.SecurityHelper;
 using Torritix.DordeTor.Client.Utilities;
 using AppSettings = Torritix.DordeTor.Client.NotificationDatabaseUpgrade.Notification.Entities.AppSettings;
 using System.Runtime.Versioning;
+using CardDetails = Torritix.DordeTor.Client.DomainModel.CardDetails;
 
 namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
 {
@@ -254,7 +255,7 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
                 if (queueid > 0)
                 {
                     UnitOfWorkOldDb.BeginTransaction();
-                    TakeOverNotification takeoverObj = UnitOfWorkOldDb.Repository<TakeOverNotification>().Read().FirstOrDefault(x => x.QueueId == nftobj.QueueId);
+                    NotificationDatabaseUpgrade.Notification.Entities.TakeOverNotification takeoverObj = UnitOfWorkOldDb.Repository<NotificationDatabaseUpgrade.Notification.Entities.TakeOverNotification>().Read().FirstOrDefault(x => x.QueueId == nftobj.QueueId);
                     UnitOfWorkOldDb.CommitTransaction();
                     if (takeoverObj != null)
                     {

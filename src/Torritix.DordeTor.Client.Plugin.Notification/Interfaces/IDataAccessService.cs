@@ -190,7 +190,7 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Interfaces
         /// <param name="value">The value of the notification app setting.</param>
         /// <param name="needsEncryption">If true, indicates that the notification app setting required to be encrypted before saving.</param>
         /// <returns>True if value saved successfully, false otherwise.</returns>
-        bool SaveAppSettingValue(EAppSetting appSetting, String value, bool needsEncryption);
+        bool SaveAppSettingValue(EAppSetting appSetting, String value, bool needsEncryption = false);
 
         /// <summary>
         /// Gets notification queue id for particular notification type id and additionalId

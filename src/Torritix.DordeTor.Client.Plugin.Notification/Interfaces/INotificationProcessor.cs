@@ -45,7 +45,7 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Interfaces
         /// <param name="isButtonClick">Indicates whether button was clicked or not.</param>
         /// <param name="notificationId">NotificationId of the notification whose action was performed.</param>
         /// <returns></returns>
-        Task<Globals> GetGlobalsAsync(bool isButtonClick, string notificationId=null);
+        Task<Globals> GetGlobalsAsync(bool isButtonClick = false, string notificationId=null);
 
         /// <summary>
         /// Path to the csx file corresponding to the inbuilt card behavior.

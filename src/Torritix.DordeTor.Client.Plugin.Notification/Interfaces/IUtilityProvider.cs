@@ -3,7 +3,7 @@ using Torritix.DordeTor.Client.AgentContracts;
 using Torritix.DordeTor.Client.DiagsHelper;
 using Torritix.DordeTor.Client.DomainModel.Notification;
 using Torritix.DordeTor.Client.Plugin.Notification.Entities;
-using Torritix.DordeTor.Client.Plugin.Notification.Helper.ScriptHelperEntity;
+using static Torritix.DordeTor.Client.Plugin.Notification.Helper.ScriptHelperEntity;
 using Torritix.DordeTor.Client.Plugin.Notification.Models;
 using Torritix.DordeTor.Client.Utilities.AddOnUtility;
 using Torritix.DordeTor.Client.Utilities.Contracts;
@@ -61,7 +61,7 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Interfaces
         public static ITerminateAgents TerminateAgents { get; }
         List<DomainModel.PupGroup> GetAntiVirusPupDetails();
         DCSA_Summary_Log GetDDVFileSummaryInfo();
-        (bool, DCSA_Summary_LogSoftware_InventoryApplication) IsApplicationExistsInDdvSummaryFile(IEnumerable<string> applicationList, bool searchByExactWord = true);
+        (bool status, DCSA_Summary_LogSoftware_InventoryApplication retrievedApp) IsApplicationExistsInDdvSummaryFile(IEnumerable<string> applicationList, bool searchByExactWord = true);
         bool IsOpenCasesExists();
         bool IsActionableHardwareFailureExists();
         bool IsPowerAdapterConnected();
@@ -73,12 +73,12 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Interfaces
         bool UpdateNextTriggerMethod(string notificationId, DomainModel.Notification.ActionResult actionResult);               
         bool WriteToJsonFile(string filePath, object obj);        
         void InitiateOsRecoverySetupStatus();
-        (bool, object) ReadRegistryKey(string registryPath, string propertyName);
+        (bool status, object result) ReadRegistryKey(string registryPath, string propertyName);
         DomainModel.OsRecoveryDetails InitiateSystemReImage(bool unloadExternalPlugin = true);
         OsRecoveryPreSetUpResponse CheckOsRecoveryPreSetup(bool unloadExternalPlugin = true);
         DomainModel.OsRecoveryDetails GetOsRecoveryDetails(bool unloadExternalPlugin = true);
         Task PushInbuiltNotificationAsync(DomainModel.ENotificationName notificationName);
-        (List<object>?, bool) GetAddOnData(string notificationId, AddOnDataOperation operation, KeyValuePair<string, string> inputKeyValuePair);
+        (List<object>? filtereAddOnDataList, bool isErrorOccured) GetAddOnData(string notificationId, AddOnDataOperation operation, KeyValuePair<string, string> inputKeyValuePair);
         bool UpdateAddOnData(string notificationId, List<object> addOnData);
         string GetUserProfileAppDataPath();
         bool DeleteNotifications(string notificationId);

@@ -7,6 +7,8 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Models
         public static IAgent Agent { get; set; }
         public static string CodeFileName { get; set; } = "Notification.csx";
         public static string CabFileName { get; set; } = "Notification.cab";
+        public const string NotificationAppId = "TorritixInc.TorritixDordeTorforPCs_htrsf667h5kn2!App";
+        public const string NotificationPageName = "Notification";
 
         public const int PredefinedAddOnStartRange = 1001;
 

@@ -46,7 +46,7 @@ namespace Torritix.DordeTor.Client.Plugin.Notification
                 InBuiltCSXPath = Path.Combine(cardCsxFolder, InBuiltCardCsxFileName);
             }
         }
-        public async Task<Globals> GetGlobalsAsync(bool isButtonClick, string notificationId = null)
+        public async Task<Globals> GetGlobalsAsync(bool isButtonClick = false, string notificationId = null)
         {
             try
             {
@@ -111,7 +111,7 @@ namespace Torritix.DordeTor.Client.Plugin.Notification
                         NotificationId = notificationBehavior.NotificationTypeId,
                         Category = notificationBehavior.Category,
                         NotificationType = notificationBehavior.NotificationType,
-                        ActionTaken = EActionTaken.NONE,
+                        ActionTaken = EActionTaken.None,
                         Priority = notificationBehavior.Priority
                     };
                     _notificationHelper.DataAccessService.SaveTakeOverNotificationDetails(notificationDetails, notificationBehavior.AdditionalId);
@@ -149,7 +149,7 @@ namespace Torritix.DordeTor.Client.Plugin.Notification
             }
             CardDetails cardDetails = new CardDetails();
             Globals scriptGlobals = await GetGlobalsAsync(false);
-            if (notificationBehavior.NotificationType == NotificationType.Inbuilt)
+            if (notificationBehavior.NotificationType == NotificationType.InBuilt)
             {
                 Logger.Debug("Saving Card Details while pushing WAC notification");
                 cardDetails = await _notificationHelper.DynamicCodeExecutor.CardDetailsScriptAsync(InBuiltCSXPath, scriptGlobals, notificationBehavior.Name, notificationBehavior.AdditionalId);
@@ -159,7 +159,7 @@ namespace Torritix.DordeTor.Client.Plugin.Notification
                     return;
                 }
             }
-            if (notificationBehavior.NotificationType != NotificationType.Inbuilt)
+            if (notificationBehavior.NotificationType != NotificationType.InBuilt)
             {
                 scriptGlobals.Action = new ActionResult { NextMethodToExecute = "CardDetails" };
                 var filePath = Path.Combine(addOnFolder, notificationBehavior.NotificationTypeId, PluginConstant.CodeFileName);
@@ -265,11 +265,11 @@ namespace Torritix.DordeTor.Client.Plugin.Notification
         private bool PreConditionsCheck(NotificationBehavior notificationBehavior)
         {
             bool isCriteriaSatisfied = true;
-            if (notificationBehavior.NotificationType == NotificationType.Inbuilt && !IsNotificationFeatureAvailable(notificationBehavior))
+            if (notificationBehavior.NotificationType == NotificationType.InBuilt && !IsNotificationFeatureAvailable(notificationBehavior))
             {
                 return false;
             }
-            if (notificationBehavior.NotificationType == NotificationType.Addon)
+            if (notificationBehavior.NotificationType == NotificationType.AddOn)
             {
                 Logger.Info("Its a custom add on so skipping the feature check.");
             }
@@ -435,7 +435,7 @@ namespace Torritix.DordeTor.Client.Plugin.Notification
         /// </summary>
         private bool IsNotificationFeatureAvailable(NotificationBehavior notificationBehavior)
         {
-            if (notificationBehavior.NotificationType != NotificationType.Inbuilt)
+            if (notificationBehavior.NotificationType != NotificationType.InBuilt)
             {
                 return true;
             }

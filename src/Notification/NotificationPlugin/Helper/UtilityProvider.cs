@@ -489,14 +489,14 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
         {
             var addOn = GetAddOnNotification(postActionConfig.NotificationId);
             ENotificationStatus lastMethodExecutedStatus = Enum.Parse<ENotificationStatus>(addOn.AddOnStatus);
-            return postActionConfig.SendInvalidAddOnDataToTorritix || lastMethodExecutedStatus != ENotificationStatus.Invalid;
+            return postActionConfig.SendInvalidAddOnDataToTorritix || lastMethodExecutedStatus != ENotificationStatus.InValid;
         }
 
         private ActionResult PerformPreAddOnAction(AddOnPostActionConfig config, ActionResult actionResult)
         {
             if (IsAddOnPredefined(config.NotificationId))
             {
-                if (actionResult.AddOnStatus == ENotificationStatus.Validating || actionResult.AddOnStatus == ENotificationStatus.Invalid)
+                if (actionResult.AddOnStatus == ENotificationStatus.Validating || actionResult.AddOnStatus == ENotificationStatus.InValid)
                 {
                     actionResult.AddOnStatus = ENotificationStatus.Validating;
                     actionResult.NextMethodToExecute = EMethodName.ValidationResult.ToString();

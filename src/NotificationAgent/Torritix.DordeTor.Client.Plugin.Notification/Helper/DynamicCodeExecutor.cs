@@ -18,6 +18,7 @@ using System.IO;
 using System.Management.Automation.Runspaces;
 using System.Management.Automation;
 using static Torritix.DordeTor.Client.DomainModel.Constants;
+using CardDetails = Torritix.DordeTor.Client.DomainModel.CardDetails;
 
 namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
 {

@@ -15,6 +15,7 @@ using System.Linq;
 using System.Reflection;
 using System.Text.Json;
 using System.Text.Json.Serialization;
+using CardDetails = Torritix.DordeTor.Client.Plugin.Notification.Entities.CardDetails;
 
 namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
 {
@@ -1036,7 +1037,7 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
         /// <param name="value">Value to be saved in the DB</param>
         /// <param name="needsEncryption">Encrypt the value before saving to DB</param>
         /// <returns>True on Success and False on Failure</returns>
-        public bool SaveAppSettingValue(EAppSetting appSetting, string value, bool needsEncryption)
+        public bool SaveAppSettingValue(EAppSetting appSetting, string value, bool needsEncryption = false)
         {
             bool result = false;
             string loggedValue = needsEncryption || appSetting == EAppSetting.RandomSecureKey ? "****" : value;
@@ -2037,9 +2038,9 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
         /// Get all the CardDetails from notification details table 
         /// </summary>
         /// <returns>The list of card details</returns>
-        public List<CardDetails> GetAllCardDetails()
+        public List<DomainModel.CardDetails> GetAllCardDetails()
         {
-            List<CardDetails> cardDetails = new List<CardDetails>();
+            List<DomainModel.CardDetails> cardDetails = new List<DomainModel.CardDetails>();
             try
             {
                 UnitOfWork.BeginTransaction();
@@ -2051,7 +2052,7 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
                     var dBObj = this.UnitOfWork.Repository<CardDetails>().Read().FirstOrDefault(x => x.QueueId == noftObj.QueueId);
                     if (dBObj != null)
                     {
-                        cardDetails.Add(new CardDetails()
+                        cardDetails.Add(new DomainModel.CardDetails()
                         {
                             ID = dBObj.Id,
                             NotificationTypeId = noftObj.NotificationTypeId,
@@ -2084,20 +2085,20 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
         /// </summary>
         /// <param name="queueId">The queue identifier.</param>
         /// <returns>Card details; null if not found or the queue identifier is invalid.</returns>
-        public CardDetails GetCardDetailsBasedOnQueueId(long queueId)
+        public DomainModel.CardDetails GetCardDetailsBasedOnQueueId(long queueId)
         {
             if (queueId <= 0)
             {
                 return null;
             }
 
-            CardDetails cardObj = null;
+            DomainModel.CardDetails cardObj = null;
             try
             {
                 NotificationData notificationObj = GetNotificationData(queueId: queueId);
                 if (notificationObj != null && notificationObj.CardInfo != null)
                 {
-                    cardObj = new CardDetails()
+                    cardObj = new DomainModel.CardDetails()
                     {
                         ID = notificationObj.CardInfo.Id,
                         NotificationTypeId = notificationObj?.NotificationDetails.NotificationTypeId,
@@ -2123,7 +2124,7 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
         /// </summary>
         /// <param name="response">Resource with the input parameters for the card.</param>
         /// <returns>True or False based on the execution status.</returns>
-        public bool SaveCardDetails(CardDetails response)
+        public bool SaveCardDetails(DomainModel.CardDetails response)
         {
             try
             {

@@ -38,6 +38,7 @@ using System.Text.Json;
 using System.Threading;
 using System.Threading.Tasks;
 using Windows.UI.Notifications;
+using CardDetails = Torritix.DordeTor.Client.DomainModel.CardDetails;
 
 namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
 {

@@ -1,0 +1,81 @@
+// Stand-in for the agent's IoT, schedule-scan and remediation plug-ins: each logs what the notification plug-in asked of it.
+using Torritix.DordeTor.Client.AgentContracts;
+using Torritix.DordeTor.Client.DomainModel;
+using Torritix.DordeTor.Client.DomainModel.Notification;
+using Torritix.DordeTor.Client.Logger;
+
+namespace Torritix.DordeTor.Client.Agent
+{
+    /// <summary>
+    /// Keeps each request in <see cref="Requests"/> ("Member:argument") and logs it.
+    /// </summary>
+    public abstract class LoggingPlugin
+    {
+        private readonly ILogger Logger;
+
+        protected LoggingPlugin()
+        {
+            Logger = LogManager.GetLogger(GetType());
+        }
+
+        public List<string> Requests { get; } = new();
+
+        protected Task Record(string member, object argument)
+        {
+            lock (Requests)
+            {
+                Requests.Add($"{member}:{argument}");
+            }
+            Logger.Info($"Asked to {member} for {argument}");
+            return Task.CompletedTask;
+        }
+    }
+
+    public class IotPlugin : LoggingPlugin, IIotPlugin
+    {
+        public Task<string> GetPageNameOnNotificationClickAsync() => Task.FromResult("Home");
+        public Task HandleCancelBtnClickAsync(ENotificationName notificationName) => Record(nameof(HandleCancelBtnClickAsync), notificationName);
+        public Task HandleSacbActivateWindowsClickAsync(ENotificationName notificationName) => Record(nameof(HandleSacbActivateWindowsClickAsync), notificationName);
+        public Task HandleSacbDtcNotificationTimeOutAsync(ENotificationName notificationName) => Record(nameof(HandleSacbDtcNotificationTimeOutAsync), notificationName);
+        public Task HandleSystemRestorePrimaryButtonClickAsync(ENotificationName notificationName) => Record(nameof(HandleSystemRestorePrimaryButtonClickAsync), notificationName);
+        public Task HandleSystemRestoreSecondaryButtonClickAsync(ENotificationName notificationName) => Record(nameof(HandleSystemRestoreSecondaryButtonClickAsync), notificationName);
+        public Task RunPassiveScanOnRunNowButtonClickAsync(ENotificationName notificationName) => Record(nameof(RunPassiveScanOnRunNowButtonClickAsync), notificationName);
+    }
+
+    public class ScheduleScan : LoggingPlugin, IScheduleScan
+    {
+        public Task TriggerScheduleScanAsync(ENotificationName notificationName) => Record(nameof(TriggerScheduleScanAsync), notificationName);
+        public Task RunLaterScheduleScanAsync(ENotificationName notificationName) => Record(nameof(RunLaterScheduleScanAsync), notificationName);
+    }
+
+    public class RemediationManager : LoggingPlugin, IDordeTorRemediationManager
+    {
+        public Task<TakeOverNotificationDetails> GetRemediationTakeOverDetailsAsync(string notificationId)
+        {
+            Record(nameof(GetRemediationTakeOverDetailsAsync), notificationId);
+            return Task.FromResult<TakeOverNotificationDetails>(null);
+        }
+
+        public void HandleRemediationExpiredPersistenceDuration(NotificationBehavior notificationBehavior) => Record(nameof(HandleRemediationExpiredPersistenceDuration), notificationBehavior?.NotificationTypeId);
+
+        public Task<ActionResult> ProcessIntermediateStepAsync(string notificationId)
+        {
+            Record(nameof(ProcessIntermediateStepAsync), notificationId);
+            return Task.FromResult<ActionResult>(null);
+        }
+
+        public Task<object> ProcessRemediationPrimaryBtnWithoutUIRequestAsync(string notificationId)
+        {
+            Record(nameof(ProcessRemediationPrimaryBtnWithoutUIRequestAsync), notificationId);
+            return Task.FromResult<object>(null);
+        }
+
+        public Task<object> ProcessRemediationSecondaryBtnRequestAsync(string notificationId)
+        {
+            Record(nameof(ProcessRemediationSecondaryBtnRequestAsync), notificationId);
+            return Task.FromResult<object>(null);
+        }
+
+        public Task PushRemediationOnceAgainAsync(string notificationId, bool isClickFeedRequired, bool isSilentPush) => Record(nameof(PushRemediationOnceAgainAsync), notificationId);
+    }
+}
