@@ -201,6 +201,7 @@ namespace Torritix.DordeTor.Client.Plugin.Notification
                 return null;
             }
             notificationModel.SystemPlatform = GetSystemPlatform();
+            NotificationToastModelList[notificationModel.NotificationQueueID] = notificationModel;
             string notificationdetails = JsonSerializer.Serialize(notificationModel);
             notificationdetails = notificationdetails.Replace("\"", "\\\"");
             Logger.Debug($"Notification details: {notificationdetails}");
@@ -318,7 +319,7 @@ namespace Torritix.DordeTor.Client.Plugin.Notification
                 Logger.Info("User idle and state check is not required for the " + notificationBehavior.Name);
                 return true;
             }
-            string idletimespan = _notificationHelper.DataAccessService.GetAppSettingValue(EAppSetting.IdleTime);
+            string idletimespan = _notificationHelper.DataAccessService.GetAppSettingValue(EAppSetting.NotificationIdleTime);
             LaunchProcessArguments arguements = new LaunchProcessArguments()
             {
                 ExePath = _appWirePath,
@@ -333,7 +334,7 @@ namespace Torritix.DordeTor.Client.Plugin.Notification
                 return false;
             }
             var result = processOutput?.Split('-');
-            var isNotIdle = result.Length >= 2 && !string.IsNullOrEmpty(result[1]) && bool.TryParse(result[1].ToString().ToLower(), out var value) && value;
+            var isNotIdle = !(result.Length >= 2 && !string.IsNullOrEmpty(result[1]) && bool.TryParse(result[1].ToString().ToLower(), out var value) && value);
             Logger.Info($"isNotIdle value: {isNotIdle}");
             if (!isNotIdle)
             {
