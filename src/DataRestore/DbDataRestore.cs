@@ -227,7 +227,7 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
                         long? queueid = DataAccessService.SaveNotificationQueue(nftobj);
                         nftobj.QueueId = queueid.GetValueOrDefault();
 
-                        HandleTakeOver(nftobj, queueid);
+                        HandleTakeOver(nftobj, queueid, item.QueueId);
 
                         HandleCardInfoAsync(nftobj).ConfigureAwait(false).GetAwaiter().GetResult();
                         /// here we update the data value to New Db for dashboard display
@@ -248,14 +248,14 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
             }
         }
 
-        private void HandleTakeOver(NotificationBehavior nftobj, long? queueid)
+        private void HandleTakeOver(NotificationBehavior nftobj, long? queueid, long oldQueueId)
         {
             if (nftobj.IsTakeOver)
             {
                 if (queueid > 0)
                 {
                     UnitOfWorkOldDb.BeginTransaction();
-                    NotificationDatabaseUpgrade.Notification.Entities.TakeOverNotification takeoverObj = UnitOfWorkOldDb.Repository<NotificationDatabaseUpgrade.Notification.Entities.TakeOverNotification>().Read().FirstOrDefault(x => x.QueueId == nftobj.QueueId);
+                    NotificationDatabaseUpgrade.Notification.Entities.TakeOverNotification takeoverObj = UnitOfWorkOldDb.Repository<NotificationDatabaseUpgrade.Notification.Entities.TakeOverNotification>().Read().FirstOrDefault(x => x.QueueId == oldQueueId);
                     UnitOfWorkOldDb.CommitTransaction();
                     if (takeoverObj != null)
                     {
@@ -284,7 +284,7 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
             {
                 CardDetails cardDetails = new CardDetails();
 
-                if (nftobj.NotificationType == NotificationType.DordeTor)
+                if (nftobj.NotificationType is NotificationType.DordeTor or NotificationType.InBuilt)
                 {
                     var cardfilePath = Path.Combine(InbuiltPath, InBuiltCardCsxFileName);
 
