@@ -19,10 +19,14 @@ namespace Torritix.DordeTor.Client.DomainModel
         public Dictionary<string, string> AdditionalData { get; set; }
     }
 
+    // What an add-on's AddOnInput step returns; DataAccessService copies it by name onto the add-on's row.
     public class NotificationInput : Notification.ActionResult
     {
         public DateTime ExpiryDate { get; set; }
         public CampaignType CampaignType { get; set; }
+        public int MaxNumberOfSuccess { get; set; }
+        public int MaxNumberOfFailure { get; set; }
+        public bool ExecuteOnSuccess { get; set; }
     }
 
     public class AddOnDetails

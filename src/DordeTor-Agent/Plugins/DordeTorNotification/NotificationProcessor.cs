@@ -333,7 +333,7 @@ namespace Torritix.DordeTor.Client.Plugin.Notification
                 return false;
             }
             var result = processOutput?.Split('-');
-            var isNotIdle = result.Length >= 2 && !string.IsNullOrEmpty(result[1]) && bool.TryParse(result[1].ToString().ToLower(), out var value) && value;
+            var isNotIdle = result.Length >= 2 && !string.IsNullOrEmpty(result[1]) && bool.TryParse(result[1].ToString().ToLower(), out var value) && !value;
             Logger.Info($"isNotIdle value: {isNotIdle}");
             if (!isNotIdle)
             {

@@ -1760,7 +1760,7 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
                     return null;
                 }
 
-                Globals globals = await _notificationHelper.NotificationProcessor.GetGlobalsAsync(isbuttonclick, null);
+                Globals globals = await _notificationHelper.NotificationProcessor.GetGlobalsAsync(isbuttonclick, notificationId);
                 globals.Action = new ActionResult()
                 {
                     NextMethodToExecute = "HandleSecondaryButtonClick"
@@ -3211,7 +3211,7 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
                     return null;
                 }
 
-                Globals globals = await _notificationHelper.NotificationProcessor.GetGlobalsAsync(isbuttonclick, null);
+                Globals globals = await _notificationHelper.NotificationProcessor.GetGlobalsAsync(isbuttonclick, notificationId);
                 globals.Action = new ActionResult()
                 {
                     NextMethodToExecute = nameof(ResultType.HandlePrimaryButtonClickWithoutUI)
