@@ -162,7 +162,6 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Tests
             }
             return new StartedPlugin(host =>
             {
-                host.CentralDataStore.SaveAppSettingValueAsync(EAppSetting.ActivatePresence, "true", false);
                 AutoUpdate.AddOnCabUrl = cab.Url;
                 arrange?.Invoke(host);
             }, dataFolder);

@@ -6,7 +6,8 @@ namespace Torritix.DordeTor.Client.Plugin.CentralDataStore
 {
     public class CentralDataStore : ICentralDataStore
     {
-        private readonly Dictionary<EAppSetting, string> _appSettings = new();
+        // The user has turned presence on, which add-ons need.
+        private readonly Dictionary<EAppSetting, string> _appSettings = new() { { EAppSetting.ActivatePresence, "true" } };
 
         public CentralDataStore(string programDataDir, string installBinDir)
         {
