@@ -28,8 +28,9 @@ NotificationBehavior Toast(string name, string additionalId, string title, strin
     };
 }
 
-NotificationBehavior TakeOver(NotificationBehavior behavior, ETakeOverNotification category)
+NotificationBehavior TakeOver(NotificationBehavior behavior, ETakeOverNotification category, int priority)
 {
+    behavior.Priority = priority;
     behavior.IsCard = true;
     behavior.IsTakeOver = true;
     behavior.TakeoverRequiredOnWacClick = true;
@@ -44,11 +45,11 @@ Func<Globals, string, string, NotificationBehavior> Invoke = (globals, notificat
         case "SetupMyPC":
             return Toast(notificationName, additionalId, "Set up your PC", "Finish setting up your PC to get the most out of it.");
         case "OptimizeSystem":
-            return TakeOver(Toast(notificationName, additionalId, "Optimize your system", "Run a scan to tune up your PC.", NotificationGroup.SASuggestions), ETakeOverNotification.DordeTorScan);
+            return TakeOver(Toast(notificationName, additionalId, "Optimize your system", "Run a scan to tune up your PC.", NotificationGroup.SASuggestions), ETakeOverNotification.DordeTorScan, 3);
         case "PCSettingUpPartnerApproval":
-            return TakeOver(Toast(notificationName, additionalId, "Register your PC", "Register your PC to get support faster."), ETakeOverNotification.Registration);
+            return TakeOver(Toast(notificationName, additionalId, "Register your PC", "Register your PC to get support faster."), ETakeOverNotification.Registration, 1);
         case "SupportCaseUpdate":
-            return TakeOver(Toast(notificationName, additionalId, "Your support case was updated", "See the latest status of your support case.", NotificationGroup.Escalation), ETakeOverNotification.ExistingUser);
+            return TakeOver(Toast(notificationName, additionalId, "Your support case was updated", "See the latest status of your support case.", NotificationGroup.Escalation), ETakeOverNotification.ExistingUser, 2);
         case "ScheduleScanFreshInstallNotification":
         case "ScheduleScanOneDaySnoozeNotification":
         case "ScheduleScanTwoDaySnoozeNotification":

@@ -186,6 +186,11 @@ namespace Torritix.DordeTor.Client.DomainModel
         LowHealthScanPoc,
         OneHourNotification,
 
+        // Each takeover category is a feature of its own name (NotificationUtility.PreConditionCheck parses the category).
+        ExistingUser,
+        DordeTorScan,
+        Registration,
+
         // Each in-built notification is a feature of its own name (NotificationProcessor parses the name).
         DriverUpdate,
         DssUpgradeOffer,

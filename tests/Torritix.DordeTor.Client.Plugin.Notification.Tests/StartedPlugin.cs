@@ -1,5 +1,6 @@
 using System.Data.SQLite;
 using System.Reflection;
+using Torritix.DordeTor.Client.Logger;
 using Torritix.DordeTor.Client.Plugin.Notification;
 using Xunit;
 
@@ -14,6 +15,12 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Tests
     {
         public StartedPlugin(Action<NotificationHost.NotificationHost> arrange = null, string dataFolder = null)
         {
+            // A plug-in started before goes on in the background (its start re-pushes what was not shown) and reaches the services
+            // of whichever start came last: wait until its log has been quiet for a while.
+            if (File.Exists(LogManager.LogFilePath ?? string.Empty))
+            {
+                WaitUntil(() => DateTime.Now - File.GetLastWriteTime(LogManager.LogFilePath) > TimeSpan.FromSeconds(2));
+            }
             // The plug-in keeps its services in a process-wide singleton; a new start gets new ones, as in a new agent process.
             typeof(NotificationManager).Assembly.GetType("Torritix.DordeTor.Client.Plugin.Notification.Helper.UnityResolver")
                 .GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);

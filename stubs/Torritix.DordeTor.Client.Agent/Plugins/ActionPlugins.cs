@@ -1,4 +1,4 @@
-// Stand-in for the agent's IoT, schedule-scan and remediation plug-ins: each logs what the notification plug-in asked of it.
+// Stand-in for the agent's IoT, schedule-scan and remediation plug-ins: each logs what the notification plug-in asked of it; the remediation plug-in answers the takeovers of its notifications that the host gives.
 using Torritix.DordeTor.Client.AgentContracts;
 using Torritix.DordeTor.Client.DomainModel;
 using Torritix.DordeTor.Client.DomainModel.Notification;
@@ -50,10 +50,31 @@ namespace Torritix.DordeTor.Client.Agent
 
     public class RemediationManager : LoggingPlugin, IDordeTorRemediationManager
     {
+        /// <summary>
+        /// The takeover of each remediation notification, by notification id, as the host gives them.
+        /// </summary>
+        public Dictionary<string, TakeOverNotificationDetails> TakeOvers { get; } = new();
+
         public Task<TakeOverNotificationDetails> GetRemediationTakeOverDetailsAsync(string notificationId)
         {
             Record(nameof(GetRemediationTakeOverDetailsAsync), notificationId);
-            return Task.FromResult<TakeOverNotificationDetails>(null);
+            TakeOverNotificationDetails takeOver;
+            lock (TakeOvers)
+            {
+                takeOver = TakeOvers.GetValueOrDefault(notificationId);
+            }
+            // A copy, as a plug-in's answer crosses the agent: the caller changes what it gets.
+            return Task.FromResult(takeOver == null ? null : new TakeOverNotificationDetails
+            {
+                NotificationId = takeOver.NotificationId,
+                NotificationType = takeOver.NotificationType,
+                Category = takeOver.Category,
+                ActionTaken = takeOver.ActionTaken,
+                Priority = takeOver.Priority,
+                LastModifiedTime = takeOver.LastModifiedTime,
+                FileContents = takeOver.FileContents,
+                Parameters = takeOver.Parameters == null ? null : new Dictionary<string, object>(takeOver.Parameters)
+            });
         }
 
         public void HandleRemediationExpiredPersistenceDuration(NotificationBehavior notificationBehavior) => Record(nameof(HandleRemediationExpiredPersistenceDuration), notificationBehavior?.NotificationTypeId);
