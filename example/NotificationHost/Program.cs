@@ -7,7 +7,7 @@ using Torritix.DordeTor.Client.AgentContracts;
 namespace NotificationHost
 {
     /// <summary>
-    /// Usage: NotificationHost [data folder] [add-on CAB URL]. Reads one command a line from standard input:
+    /// Usage: NotificationHost [data folder] [add-on CAB URL] [version the agent was upgraded from]. Reads one command a line from standard input:
     /// an INotificationManager or IDordeTorPluginType method and its arguments (enums by name, lists comma-separated, objects as JSON),
     /// printed as JSON when awaited; or "fire &lt;event name&gt;" to raise an agent event the plug-in registered.
     /// </summary>
@@ -27,6 +27,7 @@ namespace NotificationHost
         {
             string dataFolder = args.Length > 0 ? args[0] : Path.Combine(Path.GetTempPath(), "NotificationHost", Guid.NewGuid().ToString("N"));
             var host = new NotificationHost(dataFolder, args.Length > 1 ? args[1] : null);
+            host.CentralDataStore.InstallDetails.UpgradedFrom = args.Length > 2 ? args[2] : null;
             var notificationManager = host.Start();
             Console.WriteLine($"started, data folder {host.DataFolder}");
             string line;
