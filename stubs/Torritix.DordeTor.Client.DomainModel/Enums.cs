@@ -33,7 +33,6 @@ namespace Torritix.DordeTor.Client.DomainModel
         SALanguage,
         Locale,
         DefaultContentLanguageTag,
-        IdleTime,
         NotificationIdleTime,
         AllowNotifications,
         IsNotificationEnabled,
