@@ -1,10 +1,10 @@
 // Stand-in for the absent product download libraries (Torritix.DordeTor.Client.DownloadManager, Torritix.DordeTor.Client.AutoUpdateUtilities): HTTP downloads and CAB decompression with Debian's gcab.
-using System.Diagnostics;
 using System.Net;
 using Microsoft.Extensions.DependencyInjection;
 using Torritix.DordeTor.Client.DomainModel;
 using Torritix.DordeTor.Client.DownloadManager;
 using Torritix.DordeTor.Client.Logger;
+using Torritix.DordeTor.Client.Utilities.CabLib;
 
 namespace Torritix.DordeTor.Client.DownloadManager
 {
@@ -120,18 +120,7 @@ namespace Torritix.DordeTor.Client.AutoUpdateUtilities
 
         public bool DeCompressCabFile(string cabFilePath, string destinationFolder)
         {
-            try
-            {
-                Directory.CreateDirectory(destinationFolder);
-                using Process gcab = Process.Start(new ProcessStartInfo("gcab", new[] { "-x", "-C", destinationFolder, cabFilePath }) { RedirectStandardError = true });
-                gcab.WaitForExit();
-                return gcab.ExitCode == 0;
-            }
-            catch (Exception ex)
-            {
-                Logger.Error($"Decompressing {cabFilePath} failed: {ex.Message}");
-                return false;
-            }
+            return CabExtractor.ExtractAll(cabFilePath, destinationFolder);
         }
     }
 }

@@ -90,17 +90,28 @@ namespace Torritix.DordeTor.Client.Utilities.CabLib
         // The whole cab into a fresh temporary folder; null when gcab fails.
         private string ExtractToTemp()
         {
+            if (!System.IO.File.Exists(_cabPath))
+            {
+                Logger.Error($"CAB file {_cabPath} not found");
+                return null;
+            }
             string temp = Path.Combine(Path.GetTempPath(), "DordeTorCab-" + Guid.NewGuid().ToString("N"));
+            if (ExtractAll(_cabPath, temp))
+            {
+                return temp;
+            }
+            DeleteTemp(temp);
+            return null;
+        }
+
+        // The whole cab into destination with gcab; false when gcab fails.
+        internal static bool ExtractAll(string cabPath, string destination)
+        {
             try
             {
-                if (!System.IO.File.Exists(_cabPath))
-                {
-                    Logger.Error($"CAB file {_cabPath} not found");
-                    return null;
-                }
-                Directory.CreateDirectory(temp);
+                Directory.CreateDirectory(destination);
                 var startInfo = new ProcessStartInfo("gcab") { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
-                foreach (string argument in new[] { "-x", "-C", temp, _cabPath })
+                foreach (string argument in new[] { "-x", "-C", destination, cabPath })
                 {
                     startInfo.ArgumentList.Add(argument);
                 }
@@ -111,16 +122,15 @@ namespace Torritix.DordeTor.Client.Utilities.CabLib
                 output.GetAwaiter().GetResult();
                 if (process.ExitCode == 0)
                 {
-                    return temp;
+                    return true;
                 }
-                Logger.Error($"gcab could not extract {_cabPath} (exit {process.ExitCode}): {error.Trim()}");
+                Logger.Error($"gcab could not extract {cabPath} (exit {process.ExitCode}): {error.Trim()}");
             }
             catch (Exception ex)
             {
-                Logger.Error($"Could not run gcab on {_cabPath}: {ex.Message}");
+                Logger.Error($"Could not run gcab on {cabPath}: {ex.Message}");
             }
-            DeleteTemp(temp);
-            return null;
+            return false;
         }
 
         private static void Copy(string source, string target)
