@@ -43,12 +43,19 @@ namespace NotificationHost
 
             CentralDataStore = new CentralDataStore(ProgramDataDir, InstallBinDir);
             PolicyManager = new PolicyManager(ProgramDataDir);
+            // The agent's store keeps these across service starts: a folder that holds the plug-in's database was started on before.
+            if (File.Exists(Path.Combine(DataFolder, "NotificationManager.db")))
+            {
+                CentralDataStore.IsFirstServiceStart = false;
+                CentralDataStore.SaveAppSettingValueAsync(EAppSetting.DBInstallationFlag, "true", false);
+            }
             Agent.AddPlugin<ICentralDataStore>(CentralDataStore);
             Agent.AddPlugin<IPolicyManager>(PolicyManager);
             Agent.AddPlugin<IScheduler>(Scheduler);
             Agent.AddPlugin<IIotPlugin>(IotPlugin);
             Agent.AddPlugin<IScheduleScan>(ScheduleScan);
             Agent.AddPlugin<IDordeTorRemediationManager>(RemediationManager);
+            Agent.AddPlugin<IOsRecovery>(OsRecovery);
             Agent.AddPlugin<IDataSanitization>(new DataSanitizationManager());
         }
 
@@ -62,6 +69,7 @@ namespace NotificationHost
         public IotPlugin IotPlugin { get; } = new();
         public ScheduleScan ScheduleScan { get; } = new();
         public RemediationManager RemediationManager { get; } = new();
+        public OsRecovery OsRecovery { get; } = new() { Details = new OsRecoveryDetails { PreSetupResult = "Success", RecoveryStatus = "Ready" } };
         public NotificationManager NotificationManager { get; private set; }
 
         /// <summary>

@@ -33,7 +33,7 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Tests
         /// <summary>
         /// A C# add-on: AddOnInput, then at once NotificationBehavior (a toast whose title comes from its locale file and whose
         /// text from its add-on data), then, after the given hours, its next step; each later step (a takeover action, a button)
-        /// downloads and unpacks the CAB, writes and reads a database and asks the host; the step "Unknown" gives nothing.
+        /// downloads and unpacks the CAB, writes and reads the plug-in's database, asks for OS recovery and asks the host; the step "Unknown" gives nothing.
         /// </summary>
         public static string CSharpAddOn(string id, string cabUrl, double hours = 1, string nextStep = "TakeOverNotificationDetails") => """
             Func<Globals, object> Invoke = g =>
@@ -55,8 +55,11 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Tests
                 bool unpacked = error == null && g.Utilities.DecompressCAB(copy);
                 bool updated = g.Utilities.UpdateDordeTorDB(DordeTorDB.NOTIFICATION, new[] { "INSERT INTO AppSettings (Key, Value, IsEncrypted) VALUES ('ID', 'written', 0)" });
                 object read = g.Utilities.ReadDordeTorDB(DordeTorDB.NOTIFICATION, "SELECT Value FROM AppSettings WHERE Key = 'ID'")?.FirstOrDefault();
+                int addOns = g.Utilities.ReadDordeTorDB(DordeTorDB.NOTIFICATION, "SELECT NotificationId FROM AddOnNotification").Count;
+                var preSetup = g.Utilities.CheckOsRecoveryPreSetup(false);
+                string recovery = $"{g.Utilities.GetOsRecoveryDetails(false)?.RecoveryStatus} {preSetup.IsOsPluginInstalled} {preSetup.ErrorOccured} {preSetup.Result} {g.Utilities.InitiateSystemReImage(false)?.RecoveryStatus}";
                 g.Utilities.IncrementAddOnSuccessCount("ID");
-                string message = $"download {error ?? "ok"}, unpacked {unpacked}, db {updated} {read}, presence {g.Utilities.ReadCdsAppSettingValue(EAppSetting.ActivatePresence)}";
+                string message = $"download {error ?? "ok"}, unpacked {unpacked}, db {updated} {read} {addOns}, recovery {recovery}, presence {g.Utilities.ReadCdsAppSettingValue(EAppSetting.ActivatePresence)}";
                 return new ActionResult { LastMethodExecuted = step, LastMethodExecutedStatus = true, NextMethodToExecute = "PostAction", NextActionPeriod = ENextActionPeriod.Scheduled, NextTriggerPointInHours = 1, AddOnStatus = ENotificationStatus.Success, AddOnData = g.Utilities.GenerateAddOnMessage(message) };
             };
             """.Replace("ID", id).Replace("URL", cabUrl).Replace("HOURS", hours.ToString(System.Globalization.CultureInfo.InvariantCulture)).Replace("NEXT", nextStep);
@@ -174,7 +177,7 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Tests
         {
             started.Dispose();
             started.Query(sql);
-            return Start(cab, host => host.CentralDataStore.IsFirstServiceStart = false, started.Host.DataFolder);
+            return Start(cab, dataFolder: started.Host.DataFolder);
         }
 
         private static string[] Toasts(StartedPlugin started, string id)
@@ -220,14 +223,16 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Tests
         public async Task TheTakeoverActionRunsTheAddOnsNextStep()
         {
             using var cab = new AddOnCab();
-            using var started = Start(cab);
+            using var started = Start(cab, host => host.OsRecovery.Details = new OsRecoveryDetails { PreSetupResult = "Partitioned", RecoveryStatus = "Applied" });
             await started.Plugin.ProcessAddOnAsync(new List<string> { "10001" });
             Assert.Equal("TakeOverNotificationDetails", AddOn(started, "10001", "NextMethodToExecute"));
 
             await started.Plugin.UpdateAddOnTakeoverNotificationActionAsync("10001", EActionTaken.CompleteTakeover);
             Assert.Equal("ExecuteAction", AddOn(started, "10001", "LastMethodExecuted"));
             Assert.Equal("1", AddOn(started, "10001", "CurrentNumberOfSuccess"));
-            Assert.Contains("download ok, unpacked True, db True written, presence true", AddOn(started, "10001", "AddOnData"));
+            Assert.Contains("download ok, unpacked True, db True written 1, recovery Applied True False Partitioned Applied, presence true", AddOn(started, "10001", "AddOnData"));
+            Assert.Equal("written", started.Query("SELECT Value FROM AppSettings WHERE Key = '10001'").Single()[0]);
+            Assert.False(File.Exists(Path.Combine(started.Host.DataFolder, "NOTIFICATION.db")));
             Assert.True(File.Exists(Path.Combine(AddOnFolder(started, "10001"), "copy", "10002", "Notify.ps1")));
         }
 

@@ -31,10 +31,12 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Tests
                 Assert.True(await started.Plugin.SaveAppSettingValueAsync(EAppSetting.Locale, "de-DE", false));
             }
 
-            using (var restarted = new StartedPlugin(host => host.CentralDataStore.IsFirstServiceStart = false, dataFolder))
+            using (var restarted = new StartedPlugin(dataFolder: dataFolder))
             {
                 Assert.Equal("de-DE", await restarted.Plugin.GetAppSettingsValueAsync(EAppSetting.Locale));
                 Assert.DoesNotContain(EScheulerJobEventName.PushSixHourNotificationsJob.ToString(), restarted.Host.Scheduler.Jobs.Keys);
+                Assert.DoesNotContain(EScheulerJobEventName.PushOneHourFreshInstallNotificationJob.ToString(), restarted.Host.Scheduler.Jobs.Keys);
+                Assert.Single(restarted.Query($"SELECT QueueId FROM NotificationDetails WHERE Name = '{ENotificationName.PCSettingUpPartnerApproval}'"));
             }
         }
 

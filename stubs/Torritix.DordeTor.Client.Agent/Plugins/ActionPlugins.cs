@@ -1,4 +1,5 @@
-// Stand-in for the agent's IoT, schedule-scan and remediation plug-ins: each logs what the notification plug-in asked of it; the remediation plug-in answers the takeovers of its notifications that the host gives.
+// Stand-in for the agent's IoT, schedule-scan, remediation and OS recovery plug-ins: each logs what the notification plug-in asked of it; the remediation plug-in answers the takeovers of its notifications that the host gives, the OS recovery plug-in (which resets nothing) the recovery details the host gives.
+using Torritix.Client.Framework.Common;
 using Torritix.DordeTor.Client.AgentContracts;
 using Torritix.DordeTor.Client.DomainModel;
 using Torritix.DordeTor.Client.DomainModel.Notification;
@@ -98,5 +99,26 @@ namespace Torritix.DordeTor.Client.Agent
         }
 
         public Task PushRemediationOnceAgainAsync(string notificationId, bool isClickFeedRequired, bool isSilentPush) => Record(nameof(PushRemediationOnceAgainAsync), notificationId);
+    }
+
+    public class OsRecovery : LoggingPlugin, IOsRecovery
+    {
+        /// <summary>
+        /// The recovery details each request is answered with, as the host gives them.
+        /// </summary>
+        public OsRecoveryDetails Details { get; set; } = new();
+
+        public event EventHandler<MessageResponse> OnResponseReceived;
+
+        public Task ApplyOSResetAsync(string requestId) => Answer(nameof(ApplyOSResetAsync), requestId);
+        public Task PreSetupAsync(string requestId, bool isNotification) => Answer(nameof(PreSetupAsync), requestId);
+        public Task GetOsRecoveryDetailsAsync(string requestId) => Answer(nameof(GetOsRecoveryDetailsAsync), requestId);
+
+        private Task Answer(string member, string requestId)
+        {
+            Record(member, requestId);
+            OnResponseReceived?.Invoke(this, new MessageResponse { RequestDetails = new List<object> { requestId }, Progress = 100, ResponseData = Details });
+            return Task.CompletedTask;
+        }
     }
 }

@@ -1851,7 +1851,7 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
                         break;
 
                     case DordeTorDB.NOTIFICATION:
-                        isUpdateSuccess = RunSqlCommand<UnitOfWork<DataAccessService>>(sqlQueries, dordeTorDB + ".db");
+                        isUpdateSuccess = RunSqlCommand<UnitOfWork<DataAccessService>>(sqlQueries, dbFilePath);
                         break;
 
                     case DordeTorDB.IOTPLUGIN:

@@ -219,7 +219,7 @@ namespace Torritix.DordeTor.Client.Utilities.AddOnUtility
             }
         }
 
-        // Runs a SELECT on <db>.db through UnitOfWork<T>, T being the named class of the plug-in's assembly (as DataAccessService.RunSqlCommand does for updates).
+        // Runs a SELECT on the database through UnitOfWork<T>, T being the named class of the plug-in's assembly (as DataAccessService.RunSqlCommand does for updates).
         public static List<object> ProcessDordeTorDbRead(DordeTorDB dordeTorDB, string sqlQuery, Type pluginType, string fullClassName, Type unboundUnitOfWork)
         {
             try
@@ -236,7 +236,8 @@ namespace Torritix.DordeTor.Client.Utilities.AddOnUtility
                     Logger.Error($"The data store has no {SelectQueryMethodName}(string)");
                     return new List<object>();
                 }
-                object unitOfWork = Activator.CreateInstance(type, dordeTorDB + ".db", false);
+                // The notification plug-in's database is its own file; the other plug-ins' are named after their database.
+                object unitOfWork = Activator.CreateInstance(type, dordeTorDB == DordeTorDB.NOTIFICATION ? "NotificationManager.db" : dordeTorDB + ".db", false);
                 type.GetMethod("BeginTransaction").Invoke(unitOfWork, null);
                 try
                 {
