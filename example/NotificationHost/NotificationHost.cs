@@ -83,16 +83,9 @@ namespace NotificationHost
             DateTime deadline = DateTime.Now.AddMinutes(1);
             while (DateTime.Now < deadline)
             {
-                try
+                if (!string.IsNullOrEmpty(NotificationManager.GetAppSettingsValueAsync(EAppSetting.NotificationIdleTime).GetAwaiter().GetResult()) && Agent.RegisteredEvents.Count > 0)
                 {
-                    if (!string.IsNullOrEmpty(NotificationManager.GetAppSettingsValueAsync(EAppSetting.NotificationIdleTime).GetAwaiter().GetResult()) && Agent.RegisteredEvents.Count > 0)
-                    {
-                        return NotificationManager;
-                    }
-                }
-                catch (NullReferenceException)
-                {
-                    // The plug-in's start task has not resolved its services yet.
+                    return NotificationManager;
                 }
                 Thread.Sleep(100);
             }

@@ -378,16 +378,27 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Tests
         public void TheOneAndSixHourJobsRunThePredefinedAddOnsNotRunYetAndTheUpgradeIds()
         {
             using var cab = new AddOnCab();
-            using var started = Start(cab, host => host.CentralDataStore.SaveAppSettingValueAsync(EAppSetting.DBInstallationFlag, "true", false));
-            foreach (string id in new[] { "1001", "1002" })
+            // The predefined add-ons the install put in place have their checksums saved at the first service start; one put there later has none.
+            string folder = null;
+            using var started = Start(cab, host =>
             {
-                Directory.CreateDirectory(AddOnFolder(started, id));
-                File.WriteAllText(Path.Combine(AddOnFolder(started, id), "Notification.csx"), AddOnCab.CSharpAddOn(id, cab.Url));
-                Fire(started, id == "1001" ? "PushOneHourNotificationJob" : "PushSixHourNotificationsJob");
-                StartedPlugin.WaitUntil(() => Toasts(started, id).Length == 1);
-            }
-            StartedPlugin.WaitUntil(() => Toasts(started, "10002").Length == 1);
+                host.CentralDataStore.SaveAppSettingValueAsync(EAppSetting.DBInstallationFlag, "true", false);
+                folder = Path.Combine(host.ProgramDataDir, "AddOns");
+                foreach (string id in new[] { "1001", "1002" })
+                {
+                    Directory.CreateDirectory(Path.Combine(folder, id));
+                    File.WriteAllText(Path.Combine(folder, id, "Notification.csx"), AddOnCab.CSharpAddOn(id, cab.Url));
+                }
+            });
+            Directory.CreateDirectory(Path.Combine(folder, "1003"));
+            File.WriteAllText(Path.Combine(folder, "1003", "Notification.csx"), AddOnCab.CSharpAddOn("1003", cab.Url));
+            Fire(started, "PushOneHourNotificationJob");
+            StartedPlugin.WaitUntil(() => Toasts(started, "1002").Length == 1);
+            started.Query("DELETE FROM AddOnNotification WHERE NotificationId = '1002'");
+            Fire(started, "PushSixHourNotificationsJob");
+            StartedPlugin.WaitUntil(() => Toasts(started, "1002").Length == 2 && Toasts(started, "10002").Length == 1);
             Assert.Single(Toasts(started, "1001"));
+            Assert.Empty(Toasts(started, "1003"));
             Assert.False(File.Exists(Path.Combine(AddOnFolder(started, ""), Json)));
         }
 
@@ -400,6 +411,35 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Tests
             StartedPlugin.WaitUntil(() => Toasts(started, "10001").Length == 1);
             Assert.Equal("true", await started.Plugin.GetAppSettingsValueAsync(EAppSetting.IsSetupMyPCNotificationPushed));
             Assert.DoesNotContain("PushOneHourFreshInstallNotificationJob", started.Host.Scheduler.Jobs.Keys);
+        }
+
+        [Fact]
+        public async Task AnAddOnThatKeepsAskingToRunAgainAtOnceIsStoppedAsFailed()
+        {
+            using var cab = new AddOnCab();
+            using var started = Start(cab);
+            cab.Build(new Dictionary<string, string> { ["10006/Notification.csx"] = "Func<Globals, object> Invoke = g => new NotificationInput { LastMethodExecuted = g.Action.NextMethodToExecute, " +
+                "LastMethodExecutedStatus = true, NextMethodToExecute = \"Again\", NextActionPeriod = ENextActionPeriod.Immediate, AddOnStatus = ENotificationStatus.In_Progress, ExpiryDate = DateTime.Now.AddDays(30), MaxNumberOfSuccess = 2, MaxNumberOfFailure = 2 };" });
+            await started.Plugin.ProcessAddOnAsync(new List<string> { "10006" });
+            Assert.Equal("FailedItemRemediation", AddOn(started, "10006", "AddOnStatus"));
+        }
+
+        [Fact]
+        public async Task TheTwentyFourHourJobExpiresNotificationsShownLongerThanTheirPersistence()
+        {
+            using var cab = new AddOnCab();
+            var first = Start(cab);
+            var files = Files(cab);
+            files["10004/Notification.csx"] = AddOnCab.CSharpAddOn("10004", cab.Url);
+            cab.Build(files);
+            await first.Plugin.ProcessAddOnAsync(new List<string> { "10001", "10004" });
+            // Both in progress for two days, a day longer than they persist; the first one's add-on row is gone.
+            using var started = Restart(first, cab, "DELETE FROM AddOnNotification WHERE NotificationId = '10001'; " +
+                "UPDATE NotificationDetails SET CreatedTime = CreatedTime - 2 * 86400 WHERE NotificationType = 'AddOn'; UPDATE WacDetails SET Status = 'In_Progress'");
+
+            Fire(started, "PushTwentyFourHourNotificationsJob");
+            Assert.Equal(new[] { "Expired", "Expired" }, started.Query("SELECT Status FROM WacDetails JOIN NotificationDetails USING (QueueId) WHERE NotificationTypeId IN ('10001', '10004')").Select(r => r[0]));
+            Assert.Equal("ValidationResult", AddOn(started, "10004", "NextMethodToExecute"));
         }
 
         [Fact]

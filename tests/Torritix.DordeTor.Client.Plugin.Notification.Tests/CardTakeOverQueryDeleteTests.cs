@@ -109,6 +109,11 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Tests
             Assert.Equal(EActionTaken.Waiting, (await started.Plugin.GetTakeOverNotificationDetailsAsync(CaseUpdate)).ActionTaken);
             Assert.Equal(EActionTaken.Completed, (await started.Plugin.GetTakeOverNotificationDetailsAsync(Registration)).ActionTaken);
             Assert.Equal(new[] { "Active", "Completed" }, new[] { caseUpdate, registration }.Select(q => started.Query($"SELECT Status FROM WacDetails WHERE QueueId = {q}").Single()[0]));
+            // A case the store does not know (yet) has an unknown status, and the takeovers after it are still listed.
+            long unknownCase = await PushAsync(started, CaseUpdate, "43");
+            takeOvers = await started.Plugin.GetTakeOverNotificationListAsync();
+            Assert.Equal(new[] { unknownCase, remediation }, takeOvers.Select(t => t.QueueId));
+            Assert.Equal(new Dictionary<string, object> { ["CaseId"] = null, ["CaseStatus"] = "STATUS8" }, takeOvers[0].Parameters["CaseDetails"]);
         }
 
         [Fact]

@@ -48,6 +48,11 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Tests
             Assert.Equal("NotificationManager", info.PluginName);
             Assert.Equal(new Guid("403AE8A6-016E-47CE-BEF7-CDD2FE571A5D"), info.PluginGuid);
             Assert.Equal(EServiceType.Torritix, await started.Plugin.GetServiceTypeAsync());
+
+            // The agent may call a plug-in as soon as it has started it.
+            var startedAgain = new NotificationManager(started.Host.Agent);
+            startedAgain.OnStartPlugin();
+            Assert.NotNull(await startedAgain.GetTakeOverNotificationListAsync());
         }
     }
 }

@@ -57,13 +57,13 @@ namespace Torritix.DordeTor.Client.Plugin.Notification
         public void OnStartPlugin()
         {
             Logger.Info("Notification Manager Plugin Started.");
+            _notificationUtility = UnityResolver.Instance.ServiceProvider.GetService<INotificationUtility>();
             Task.Run(() =>
             {
-                _notificationUtility = UnityResolver.Instance.ServiceProvider.GetService<INotificationUtility>();
                 _notificationUtility.GetFreshInstallAndFirstServiceValues(out bool isFreshInstall, out bool isFirstService);
                 _notificationUtility.RegisterSchedularNotificationEvents(isFreshInstall, isFirstService);
                 _notificationUtility.ProcessAllValidAndNotShownNotifications();
-            });
+            }).ContinueWith(task => Logger.Error("Error occurred in the OnStartPlugin method:" + task.Exception.InnerException?.Message), TaskContinuationOptions.OnlyOnFaulted);
         }
 
 
@@ -269,11 +269,11 @@ namespace Torritix.DordeTor.Client.Plugin.Notification
             }
         }
 
-        public Task<NotificationBehavior> GetWacNotificationDetailsAsync(ENotificationName notificationName)
+        public async Task<NotificationBehavior> GetWacNotificationDetailsAsync(ENotificationName notificationName)
         {
             try
             {
-                return Task.Run(() =>
+                return await Task.Run(() =>
                 {
                     return _notificationUtility.GetNotificationDetails(notificationName);
                 });
@@ -281,7 +281,7 @@ namespace Torritix.DordeTor.Client.Plugin.Notification
             catch (Exception e)
             {
                 Logger.Error("Error occurred in the UpdateWacNotificationStatus method:" + e.Message);
-                return Task.FromResult(new NotificationBehavior());
+                return new NotificationBehavior();
             }
         }
 

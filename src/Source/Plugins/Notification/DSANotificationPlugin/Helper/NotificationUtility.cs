@@ -425,7 +425,7 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
 
                 bool isTakeOver = notificationDetails.IsTakeOver && notificationDetails.TakeoverRequiredOnWacClick;
                 Logger.Info($"On notification click, pageName: {pageName}");
-                WriteClickfeedData(notificationDetails, false);
+                WriteClickfeedData(notificationDetails, isbuttonclick);
                 return Task.FromResult(Tuple.Create(isTakeOver, pageName, eNotificationName));
             }
 
@@ -436,7 +436,7 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
         {
             if (notificationDetails != null && notificationDetails.NotificationType == NotificationType.AddOn)
             {
-                WriteClickfeedData(notificationDetails, false);
+                WriteClickfeedData(notificationDetails, isbuttonclick);
                 if (!notificationDetails.IsTakeOver)
                 {
                     Logger.Debug($"Processing Notification Script for Getting TakeOverPageDetails for NotificationId : {notificationDetails.NotificationTypeId}");
@@ -590,8 +590,8 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
             {
                 case ETakeOverNotification.ExistingUser:
                     CaseDetails caseDetails = GetCaseDetails(takeOverNotification.QueueId.ToString());
-                    caseDetailsParams.Add("CaseId", caseDetails.CaseId);
-                    caseDetailsParams.Add("CaseStatus", GetCaseStatus(caseDetails.Status));
+                    caseDetailsParams.Add("CaseId", caseDetails?.CaseId);
+                    caseDetailsParams.Add("CaseStatus", GetCaseStatus(caseDetails?.Status));
                     break;
                 case ETakeOverNotification.DordeTorScan:
                     caseDetailsParams.Add(InBuiltTakeoverKey.NoOfDays.ToString(), GetNoOfDaysLastRunAll());
@@ -610,7 +610,7 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
             try
             {
                 //Remove spaces if any
-                caseStatusInput = caseStatusInput.Replace(" ", string.Empty);
+                caseStatusInput = caseStatusInput?.Replace(" ", string.Empty);
 
                 if (!Enum.TryParse(caseStatusInput, out ECaseStatus caseStatus))
                 {
@@ -664,7 +664,7 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
                 return null;
             }
 
-            return caseDetailsResult.First();
+            return caseDetailsResult.FirstOrDefault();
         }
 
         private bool PreConditionCheck(ETakeOverNotification takeOverNotification)
@@ -815,7 +815,7 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
                 }
                 if (globals.Action.NextActionPeriod == ENextActionPeriod.Immediate)
                 {
-                    HandleScriptExecutionAsync(scriptPath, notificationTypeId, globals).ConfigureAwait(false).GetAwaiter();
+                    await HandleScriptExecutionAsync(scriptPath, notificationTypeId, globals);
                 }
             }
             catch (Exception ex)
@@ -1272,6 +1272,7 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
                     case ENotificationName.ScheduleScanTwoDaySnoozeNotification:
                     case ENotificationName.ScheduleScanFreshInstallNotification:
                         int timerInterval = Convert.ToInt32(notificationBehavior.PersistentDuration * 24 * 60 * 60 * 1000) + 1000;
+                        DisposeNotificationTimeOutTimer();
                         handleNotificationTimeOut = ThreadPool.RegisterWaitForSingleObject(new AutoResetEvent(false), NotificationTimeOutEvent, notificationBehavior, timerInterval, true);
                         break;
                     case ENotificationName.RunPassiveScanLaterFreshInstallNotification:
@@ -1279,6 +1280,7 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
                     case ENotificationName.RunPassiveScanLaterTwoDaySnoozeNotification:
                     case ENotificationName.SacbDtcNotBasedOnPassiveScan:
                         int passiveScantimerInterval = Convert.ToInt32(notificationBehavior.PersistentDuration * 24 * 60 * 60 * 1000) + 1000;
+                        DisposePassiveScanNotificationTimeOutTimer();
                         handlePassiveNotificationTimeOut = ThreadPool.RegisterWaitForSingleObject(new AutoResetEvent(false), PassiveScanNotificationTimeOutEvent, notificationBehavior, passiveScantimerInterval, true);
                         break;
                     case ENotificationName.RestoreMyPCDownloadWaitMessage:
@@ -1286,6 +1288,7 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
                     case ENotificationName.RestoreMyPCLanding:
                     case ENotificationName.RestoreMyPCUserTerminated:
                         int systemRestoreTimerInterval = Convert.ToInt32(notificationBehavior.PersistentDuration * 24 * 60 * 60 * 1000) + 1000;
+                        DisposeSystemRestoreNotificationTimeOutTimer();
                         handleSystemRestoreNotificationTimeOut = ThreadPool.RegisterWaitForSingleObject(new AutoResetEvent(false), SystemRestoreNotificationTimeOutEvent, notificationBehavior, systemRestoreTimerInterval, true);
                         break;
                 }
@@ -2074,11 +2077,11 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
         {
             List<FileCheckSum> fileCheckSum = _notificationHelper.DataAccessService.GetNotificationChecksumValues(notificationTypeId).ToList();
             string[] foundFiles = Directory.GetFiles(Path.Combine(addOnFolder, notificationTypeId));
-            bool status = true;
+            bool status = fileCheckSum.Count > 0;
             foreach (var file in fileCheckSum)
             {
                 string fileName = Path.GetFileName(file.FileName);
-                status = HashUtility.GetHashFromFile(foundFiles.FirstOrDefault(x => x.Contains(fileName))) == file.Checksum;
+                status = HashUtility.GetHashFromFile(foundFiles.FirstOrDefault(x => Path.GetFileName(x) == fileName)) == file.Checksum;
                 if (!status)
                 {
                     Logger.Error($"Custom add on for notification {file.NotificationId} {file.FileName} file modified");
@@ -2245,16 +2248,16 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
             if (Directory.Exists(addOnFolder))
             {
                 List<CabFileDetails> listcabFileDetails = new List<CabFileDetails>();
-                CabFileDetails cabFileDetails = new CabFileDetails();
 
                 Logger.Debug($"Saving file checksum for predefined Addon");
                 foreach (var notificationId in Directory.GetDirectories(addOnFolder).Select(Path.GetFileName).ToList().Where(notificationId => IsPredefinedAddon(notificationId)))
                 {
+                    CabFileDetails cabFileDetails = new CabFileDetails();
                     cabFileDetails.Files = Directory.GetFiles(Path.Combine(addOnFolder, notificationId), "*", SearchOption.TopDirectoryOnly).ToList();
                     cabFileDetails.NotificationId = notificationId;
                     listcabFileDetails.Add(cabFileDetails);
-                    SaveFileCheckSum(listcabFileDetails);
                 }
+                SaveFileCheckSum(listcabFileDetails);
             }
         }
 
@@ -2450,7 +2453,7 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
                     }
                     if (globals.Action.NextActionPeriod == ENextActionPeriod.Immediate)
                     {
-                        HandleScriptExecutionAsync(string.Empty, notificationTypeId, globals).ConfigureAwait(false).GetAwaiter();
+                        await HandleScriptExecutionAsync(string.Empty, notificationTypeId, globals);
                     }
 
                 }
@@ -2629,6 +2632,7 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
             if (notificationBehaviourObj.NotificationType == NotificationType.AddOn)
             {
                 AddOnNotification existingObj = _notificationHelper.DataAccessService.GetAddOnNotification(notificationBehaviourObj.NotificationTypeId);
+                if (existingObj == null) return;
 
                 ActionResult actionResult = new ActionResult
                 {
