@@ -75,6 +75,7 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
             catch (Exception e)
             {
                 _logger.Error($"Exception in the db upgrade {e.Message}");
+                UnitOfWorkOldDb?.DisposeUnitOfWork();
                 return false;
             }
 
@@ -101,7 +102,7 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
                     _logger.Info($"data found");
                     
                     // dclient key check
-                    var key = appSettings.FirstOrDefault(x => x.Key == EAppSetting.DClientKey.ToString()).Value;
+                    var key = appSettings.FirstOrDefault(x => x.Key == EAppSetting.DClientKey.ToString())?.Value;
 
                     /// here running foreach on app setting than check it is the dclient key if yes skip it, otherwise
                     /// decrypt if needed and save
@@ -131,6 +132,7 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
                 _logger.Error($"Exception occurred while fetching old DB AppSettings: {ex.Message}");
                 _logger.Debug(ex.StackTrace);
                 UnitOfWorkOldDb.RollbackTransaction();
+                throw;
             }
         }
 
@@ -171,6 +173,7 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
                 _logger.Debug(ex.StackTrace);
                 UnitOfWorkNftDb.RollbackTransaction();
                 UnitOfWorkOldDb.RollbackTransaction();
+                throw;
             }
 
         }
@@ -218,6 +221,11 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
                             nftobj = DynamicCodeExecutor.ExecuteCodeAsync(NotificationCode, Globals).ConfigureAwait(false).GetAwaiter().GetResult() as NotificationBehavior;
                         }
 
+                        if (nftobj == null)
+                        {
+                            continue;
+                        }
+
                         if (Enum.TryParse(item.Status, out ENotificationStatus poststaus))
                         {
                             nftobj.Status = poststaus;
@@ -245,6 +253,7 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
                 _logger.Error($"Exception occurred while NotificationUpgrade DbUpgrade: {ex.Message}");
                 _logger.Debug(ex.StackTrace);
                 UnitOfWorkOldDb.RollbackTransaction();
+                throw;
             }
         }
 
@@ -290,6 +299,10 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
 
                     _logger.Debug("Saving Card Details while pushing WAC notification");
                     cardDetails = await DynamicCodeExecutor.CardDetailsScriptAsync(cardfilePath, Globals, nftobj.Name, nftobj.AdditionalId);
+                    if (cardDetails == null)
+                    {
+                        return;
+                    }
                 }
                 else
                 {

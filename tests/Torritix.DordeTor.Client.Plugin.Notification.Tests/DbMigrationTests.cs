@@ -2,7 +2,9 @@ using Torritix.DordeTor.Client.DataStore;
 using Torritix.DordeTor.Client.DomainModel;
 using Torritix.DordeTor.Client.NotificationDatabaseUpgrade.Notification;
 using Torritix.DordeTor.Client.NotificationDatabaseUpgrade.Notification.Entities;
+using Torritix.DordeTor.Client.Plugin.Policy;
 using Torritix.DordeTor.Client.SecurityHelper;
+using Torritix.DordeTor.Client.Utilities;
 using Xunit;
 
 namespace Torritix.DordeTor.Client.Plugin.Notification.Tests
@@ -61,6 +63,45 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Tests
 
             Assert.Equal(!migrates, File.Exists(NotificationDBUpgrade.OldDbFilePath));
             Assert.Equal(migrates ? "fr-FR" : string.Empty, await started.Plugin.GetAppSettingsValueAsync(EAppSetting.Locale) ?? string.Empty);
+        }
+
+        [Fact]
+        public async Task OldRowsThatGiveNothingAreSkippedAndTheRestMigrate()
+        {
+            // No client key; an add-on whose script gives no behaviour, then an in-built takeover whose card script is missing.
+            CreateOldDb(oldDb =>
+            {
+                oldDb.Repository<AppSettings>().Delete(oldDb.Repository<AppSettings>().Read().Single(x => x.Key == "DClientKey"));
+                oldDb.Repository<AppSettings>().Create(new AppSettings { Key = "Locale", Value = "fr-FR" });
+                oldDb.Repository<NotificationDetails>().Create(new NotificationDetails { NotificationType = "AddOn", NotificationTypeId = "2001", Name = "AddOn2001", Status = "Active" });
+                oldDb.Repository<NotificationDetails>().Create(new NotificationDetails { NotificationType = "DordeTor", NotificationTypeId = "PCSettingUpPartnerApproval", Name = "PCSettingUpPartnerApproval", Status = "Active" });
+                oldDb.Repository<NotificationDetails>().Create(new NotificationDetails { NotificationType = "DordeTor", NotificationTypeId = "SetupMyPC", Name = "SetupMyPC", Status = "Active" });
+            });
+            using var started = new StartedPlugin(host =>
+            {
+                Upgrade(host, "4.2");
+                string addOnFolder = Directory.CreateDirectory(Path.Combine(FolderPath.GetFolderPath(EFeaurePath.TorritixNotifications, host.ProgramDataDir), "2001")).FullName;
+                File.WriteAllText(Path.Combine(addOnFolder, "Notification.csx"), "Func<Globals, object> Invoke = g => null;");
+                File.Delete(Path.Combine(FolderPath.GetFolderPath(EFeaurePath.InBuiltAddOn, host.ProgramDataDir), PolicyManager.CardScriptFileName));
+            });
+
+            await started.Plugin.StartDbMigrationAsync(true);
+
+            Assert.False(File.Exists(NotificationDBUpgrade.OldDbFilePath));
+            Assert.Equal("fr-FR", await started.Plugin.GetAppSettingsValueAsync(EAppSetting.Locale));
+            Assert.Equal("PCSettingUpPartnerApproval|SetupMyPC", string.Join("|", started.Query("SELECT NotificationTypeId FROM NotificationDetails ORDER BY QueueId").Select(row => row[0])));
+        }
+
+        [Fact]
+        public async Task AFailedStepKeepsTheOldDb()
+        {
+            // A setting marked encrypted whose value does not decrypt.
+            CreateOldDb(oldDb => oldDb.Repository<AppSettings>().Create(new AppSettings { Key = "Locale", Value = "fr-FR", IsEncrypted = true }));
+            using var started = new StartedPlugin(host => Upgrade(host, "4.2"));
+
+            await started.Plugin.StartDbMigrationAsync(true);
+
+            Assert.True(File.Exists(NotificationDBUpgrade.OldDbFilePath));
         }
 
         private static void Upgrade(NotificationHost.NotificationHost host, string upgradedFrom)
