@@ -45,6 +45,7 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Tests
                 {
                     g.Utilities.GetAddOnData("ID", AddOnDataOperation.AddKey, new KeyValuePair<string, string>("Pushed", g.Utilities.GetResouceValue("Yes", g.SALanguage)));
                     object pushed = g.Utilities.GetAddOnData("ID", AddOnDataOperation.FindKey, new KeyValuePair<string, string>("Pushed", "")).Item1?.FirstOrDefault();
+                    g.Utilities.GetAddOnData("ID", AddOnDataOperation.DeleteKey, new KeyValuePair<string, string>("Pushed", ""));
                     string title = g.Utilities.GetAddOnWacInfoDetails("ID")?.WacInfo?.FirstOrDefault(x => x.Key == "Title")?.Value ?? "no locale";
                     return new NotificationBehavior { LastMethodExecuted = step, LastMethodExecutedStatus = true, NextMethodToExecute = "NEXT", NextActionPeriod = ENextActionPeriod.Scheduled, NextTriggerPointInHours = HOURS, AddOnStatus = ENotificationStatus.Valid, PersistentDuration = 1, IsRemBtnActionReqForAddon = true, WacPushConditionMatched = true, IsWac = true, NotificationType = NotificationType.AddOn, NotificationTypeId = "ID", Name = "AddOnID", Title = title, Description = pushed?.ToString() ?? "no data", SubTextId = "", ButtonId = "", ReminderButtonId = "", HeroicImageFileName = "", ToastDuration = "" };
                 }
@@ -59,6 +60,7 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Tests
                 var preSetup = g.Utilities.CheckOsRecoveryPreSetup(false);
                 string recovery = $"{g.Utilities.GetOsRecoveryDetails(false)?.RecoveryStatus} {preSetup.IsOsPluginInstalled} {preSetup.ErrorOccured} {preSetup.Result} {g.Utilities.InitiateSystemReImage(false)?.RecoveryStatus}";
                 g.Utilities.IncrementAddOnSuccessCount("ID");
+                Torritix.DordeTor.Client.Plugin.Notification.Interfaces.IUtilityProvider.MessageTracker.UnRegister(EMessageTrackerkey.ResetOrRemediate);
                 string message = $"download {error ?? "ok"}, unpacked {unpacked}, db {updated} {read} {addOns}, recovery {recovery}, presence {g.Utilities.ReadCdsAppSettingValue(EAppSetting.ActivatePresence)}";
                 return new ActionResult { LastMethodExecuted = step, LastMethodExecutedStatus = true, NextMethodToExecute = "PostAction", NextActionPeriod = ENextActionPeriod.Scheduled, NextTriggerPointInHours = 1, AddOnStatus = ENotificationStatus.Success, AddOnData = g.Utilities.GenerateAddOnMessage(message) };
             };
@@ -211,6 +213,7 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Tests
             Assert.Contains("\"TitleId\":\"Localised title\"", toast);
             Assert.Contains("\"DescriptionId\":\"Yes\"", toast);
             Assert.Contains("PowerShell", Assert.Single(Toasts(started, "10002")));
+            Assert.Equal("", AddOn(started, "10001", "AddOnData"));
             foreach (string id in new[] { "10001", "10002" })
             {
                 Assert.Equal("NotificationBehavior", AddOn(started, id, "LastMethodExecuted"));

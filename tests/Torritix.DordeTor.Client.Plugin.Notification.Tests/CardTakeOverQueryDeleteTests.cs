@@ -163,6 +163,7 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Tests
             long registration = await PushAsync(started, Registration);
             long caseUpdate = await PushAsync(started, CaseUpdate, "42");
             long scan = await PushAsync(started, Scan, "0");
+            long otherScan = await PushAsync(started, Scan, "1");
             long setup = await PushAsync(started, nameof(ENotificationName.SetupMyPC));
             // A takeover being acted on: its toast row is no longer in progress, so a delete by queue id keeps it.
             await started.Plugin.UpdateInBuiltTakeoverNotificationActionAsync(Scan, EActionTaken.Waiting, scan);
@@ -170,7 +171,8 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Tests
             await started.Plugin.DeleteNotificationAsync(registration.ToString());
             await started.Plugin.DeleteNotificationAsync(ENotificationName.SupportCaseUpdate, "42");
             await started.Plugin.DeleteNotificationAsync(scan.ToString());
-            Assert.Equal(new[] { "0,0,0,0", "0,0,0,0", "1,1,0,0", "1,1,0,0" }, new[] { registration, caseUpdate, scan, setup }.Select(q => RowsOf(started, q)));
+            await started.Plugin.DeleteNotificationAsync(otherScan.ToString());
+            Assert.Equal(new[] { "0,0,0,0", "0,0,0,0", "1,1,0,0", "0,0,0,0", "1,1,0,0" }, new[] { registration, caseUpdate, scan, otherScan, setup }.Select(q => RowsOf(started, q)));
 
             await started.Plugin.DeleteNotificationAndTakeOverAsync(Scan);
             Assert.Equal(new[] { "0,0,0,0", "1,1,0,0" }, new[] { scan, setup }.Select(q => RowsOf(started, q)));
@@ -182,6 +184,8 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Tests
             using var started = Start();
             await PushAsync(started, Registration);
             await PushAsync(started, Scan, "0");
+            await PushAsync(started, Scan, "1");
+            await PushAsync(started, Scan, "2");
             await PushAsync(started, nameof(ENotificationName.SetupMyPC));
 
             Assert.True(await started.Plugin.DeleteAllNotificationsAsync());

@@ -55,10 +55,10 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Interfaces
         bool UpdateAddOnErrorMessageField(string notificationId, string newMessage);
         bool UploadDebugLogs(List<string> filePaths);
         bool DeleteFilesAndChecksum(string notificationId);
-        public static IMessageTracker MessageTracker { get; }
+        public static IMessageTracker MessageTracker => Helper.UtilityProvider.MessageTracker;
         string GetUtcDateFormatString();
         List<DomainModel.DriverUpdate.DriverScanDetails> GetLastScanDriverDetails();
-        public static ITerminateAgents TerminateAgents { get; }
+        public static ITerminateAgents TerminateAgents => Helper.UtilityProvider.TerminateAgents;
         List<DomainModel.PupGroup> GetAntiVirusPupDetails();
         DCSA_Summary_Log GetDDVFileSummaryInfo();
         (bool status, DCSA_Summary_LogSoftware_InventoryApplication retrievedApp) IsApplicationExistsInDdvSummaryFile(IEnumerable<string> applicationList, bool searchByExactWord = true);

@@ -669,7 +669,7 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
                 PrimaryTriggerCondition = PrimaryTriggerCondition.Time,
                 TimeIntervalInMinutes = 30
             };
-            Scheduler.RegisterOrUpdateAsync(config, EScheulerJobEventName.PowerAdapter30MinsJob.ToString(), 0, false);
+            Scheduler.RegisterOrUpdateAsync(config, EScheulerJobEventName.PowerAdapter30MinsJob.ToString(), 0, false).GetAsyncResult();
             Logger.Debug("Registered for 30mins power adapter notification job");
         }
 
@@ -772,6 +772,7 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
             {
                 Logger.Error($"Exception occured at InitiateSystemReImage method with message {ex.Message}");
                 CleanSystemImageJob();
+                autoResetEvent.Reset();
                 return null;
             }
         }
@@ -797,6 +798,7 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
             {
                 Logger.Error($"Exception occured at CheckOsRecoveryPreSetup method with message : {ex.Message}");
                 ResetOsRecoveryPreSetUp();
+                autoResetEvent.Reset();
                 osRecoveryPreSetUpResult.ErrorOccured = true;
                 return osRecoveryPreSetUpResult;
             }
@@ -824,6 +826,7 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
                 osRecoveryDetails = null;
                 Logger.Error($"Exception occured at GetOsRecoveryDetails with message : {ex.Message}");
                 ResetOsRecoveryDetails();
+                autoResetEvent.Reset();
                 return null;
             }
         }
@@ -882,6 +885,7 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
                             return (null, true);
                         }
                         addOnData.RemoveAt(position);
+                        UpdateAddOnData(notificationId, addOnData);
                         break;
                 }
 
@@ -1021,7 +1025,7 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
             else
             {
                 osRecoveryDetails = response.ResponseData as OsRecoveryDetails;
-                Logger.Info($"Notification >> Apply snapshot RecoveryStatus: {osRecoveryDetails.RecoveryStatus}");
+                Logger.Info($"Notification >> Apply snapshot RecoveryStatus: {osRecoveryDetails?.RecoveryStatus}");
             }
             CleanSystemImageJob(unloadExternalPluginRequired);
         }

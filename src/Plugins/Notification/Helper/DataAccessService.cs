@@ -1188,7 +1188,7 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
                 if (personalizedtableData != null)
                 {
                     UnitOfWork.Repository<WacDetails>().Delete(personalizedtableData);
-                    var notificationdata = UnitOfWork.Repository<NotificationDetails>().Read()?.FirstOrDefault(x => x.NotificationTypeId.ToString() == notificationTypeId);
+                    var notificationdata = UnitOfWork.Repository<NotificationDetails>().Read()?.FirstOrDefault(x => x.QueueId == queueId);
                     UnitOfWork.Repository<NotificationDetails>().Delete(notificationdata);
                 }
 
@@ -1768,6 +1768,7 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
             catch (Exception ex)
             {
                 Logger.Error("Exception occured while resetting addon restricted properties : " + ex.Message);
+                this.UnitOfWork.RollbackTransaction();
                 return false;
             }
         }
@@ -1796,6 +1797,7 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
             catch (Exception ex)
             {
                 Logger.Error("Exception occured while incrementing addon CurrentNumberOfSuccess : " + ex.Message);
+                this.UnitOfWork.RollbackTransaction();
                 return false;
             }
         }
@@ -2393,7 +2395,7 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
             try
             {
                 NotificationData notificationData = GetNotificationData(notificationId);
-                if (notificationData.NotificationDetails is not null)
+                while (notificationData.NotificationDetails is not null)
                 {
                     UnitOfWork.BeginTransaction();
 
@@ -2419,6 +2421,7 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
                     UnitOfWork.Repository<NotificationDetails>().Delete(notificationData.NotificationDetails);
 
                     UnitOfWork.CommitTransaction();
+                    notificationData = GetNotificationData(notificationId);
                 }
                 return true;
             }
