@@ -324,10 +324,10 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Tests
             StartedPlugin.WaitUntil(() =>
             {
                 Fire(started, "ThirtyMinNotificationJob");
-                return AddOn(started, "10004", "LastMethodExecuted") == "TakeOverNotificationDetails";
+                // Their times come in the second each was stored.
+                return AddOn(started, "10004", "LastMethodExecuted") == "TakeOverNotificationDetails" && AddOn(started, "10005", "NextMethodToExecute") == "ValidationResult";
             });
             Assert.Equal("NotificationBehavior", AddOn(started, "10001", "LastMethodExecuted"));
-            Assert.Equal("ValidationResult", AddOn(started, "10005", "NextMethodToExecute"));
             Assert.Equal("1", AddOn(started, "10005", "CurrentNumberOfFailure"));
         }
 
