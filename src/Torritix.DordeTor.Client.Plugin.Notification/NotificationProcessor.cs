@@ -346,23 +346,23 @@ namespace Torritix.DordeTor.Client.Plugin.Notification
         }
         private bool IsUserNotificationStateValid(string receivedUserState, NotificationBehavior notificationBehavior)
         {
-            bool isIsSystemAcceptsNotifications = true;
+            bool isSystemAcceptsNotifications = true;
             Logger.Info("User Notification State: " + receivedUserState + ".");
             var succeeded = Enum.TryParse(receivedUserState, out UserNotificationState userNotificationstate);
             if (!succeeded)
             {
-                isIsSystemAcceptsNotifications = false;
+                isSystemAcceptsNotifications = false;
                 notificationBehavior.NotificationState = (int)UserNotificationState.ENotificationEnabled;
-                return isIsSystemAcceptsNotifications;
+                return isSystemAcceptsNotifications;
             }
             notificationBehavior.NotificationState = (int)userNotificationstate;
             if (userNotificationstate == UserNotificationState.PassiveState || userNotificationstate == UserNotificationState.RDPState || userNotificationstate == UserNotificationState.PresentationState || userNotificationstate == UserNotificationState.BusyState || userNotificationstate == UserNotificationState.HelperStateTaskbarCreationFailure)
             {
-                isIsSystemAcceptsNotifications = false;
-                Logger.Info($"Notification not shown as IsSystemAcceptsNotifications returned: {isIsSystemAcceptsNotifications}");
-                return isIsSystemAcceptsNotifications;
+                isSystemAcceptsNotifications = false;
+                Logger.Info($"Notification not shown as IsSystemAcceptsNotifications returned: {isSystemAcceptsNotifications}");
+                return isSystemAcceptsNotifications;
             }
-            return isIsSystemAcceptsNotifications;
+            return isSystemAcceptsNotifications;
         }
         /// <summary>
         /// Method To Check Notification To Push According To User Pref Applied
