@@ -240,26 +240,26 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
                 notificationObj = GetNotificationData(queueId: queueId);
                 UnitOfWork.BeginTransaction();
 
-                WacDetails personalObj = null;
+                WacDetails wacDetails = null;
 
                 if (!string.IsNullOrWhiteSpace(additionalId) && notificationObj.WacInfo != null)
                 {
                     // if additional id is passed, status update for notification where additional id is matching.
-                    personalObj = this.UnitOfWork.Repository<WacDetails>().Read()?.FirstOrDefault(x => x.QueueId == notificationObj.NotificationDetails.QueueId &&
+                    wacDetails = this.UnitOfWork.Repository<WacDetails>().Read()?.FirstOrDefault(x => x.QueueId == notificationObj.NotificationDetails.QueueId &&
                                                                                                         string.Equals(x.Status, ENotificationStatus.In_Progress.ToString(), StringComparison.InvariantCultureIgnoreCase) &&
                                                                                                         string.Equals(x.AdditionalId, additionalId, StringComparison.InvariantCultureIgnoreCase));
                 }
                 else if (notificationObj.WacInfo != null)
                 {
-                    personalObj = this.UnitOfWork.Repository<WacDetails>().Read()?.FirstOrDefault
+                    wacDetails = this.UnitOfWork.Repository<WacDetails>().Read()?.FirstOrDefault
                                                                                 (x => x.QueueId == notificationObj.NotificationDetails.QueueId && string.Equals(x.Status, ENotificationStatus.In_Progress.ToString(), StringComparison.InvariantCultureIgnoreCase));
                 }
 
-                // if personalizedObj is not null updated the given status.
+                // if wacDetails is not null updated the given status.
 
-                if (personalObj != null)
+                if (wacDetails != null)
                 {
-                    personalObj.Status = status.ToString();
+                    wacDetails.Status = status.ToString();
                 }
 
                 UnitOfWork.CommitTransaction();
@@ -295,13 +295,13 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
                 }
                 UnitOfWork.BeginTransaction();
 
-                AddOnNotification personalObj = this.UnitOfWork.Repository<AddOnNotification>()
+                AddOnNotification addOnNotification = this.UnitOfWork.Repository<AddOnNotification>()
                                                                 .Read()?.FirstOrDefault(x => x.NotificationId == notificationId);
 
-                if (personalObj != null)
+                if (addOnNotification != null)
                 {
-                    personalObj.AddOnStatus = status.ToString();
-                    personalObj.ModifiedTime = DateTime.Now.ToUnixTimeStamp();
+                    addOnNotification.AddOnStatus = status.ToString();
+                    addOnNotification.ModifiedTime = DateTime.Now.ToUnixTimeStamp();
                 }
 
                 UnitOfWork.CommitTransaction();
@@ -326,15 +326,15 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
             {
                 UnitOfWork.BeginTransaction();
 
-                var personalizationData = UnitOfWork.Repository<WacDetails>().Read()?.Where
+                var wacDetails = UnitOfWork.Repository<WacDetails>().Read()?.Where
                                         (x => x.Status == status.ToString() && x.ModifiedTime.ConvertToSystemDateTimeFromUnixTimeStamp() <= DateTime.Now.AddDays(-30)).ToList();
 
                 UnitOfWork.CommitTransaction();
 
-                if (personalizationData != null)
+                if (wacDetails != null)
                 {
                     //For every notification queue fetch the additional details
-                    foreach (long queueId in personalizationData.Select(x => x.QueueId))
+                    foreach (long queueId in wacDetails.Select(x => x.QueueId))
                     {
                         var notificationBehavior = GetNotificationDetailsByQueueId(queueId.ToString());
                         if (notificationBehavior != null)
@@ -380,7 +380,7 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
                 }
 
                 //Save the details
-                var tableObj = fileCheckSums.Select(item => new AddOnFileDetails()
+                var newFileDetails = fileCheckSums.Select(item => new AddOnFileDetails()
                 {
                     CheckSumValue = EncryptSaString(item.Checksum),
                     FileName = item.FileName,
@@ -388,7 +388,7 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
                     ModifiedTime = DateTime.Now.ToUnixTimeStamp()
                 });
 
-                UnitOfWork.Repository<AddOnFileDetails>().Create(tableObj);
+                UnitOfWork.Repository<AddOnFileDetails>().Create(newFileDetails);
 
                 UnitOfWork.CommitTransaction();
 
@@ -415,40 +415,40 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
             {
                 NotificationData notificationObj = GetNotificationData(queueId: Convert.ToInt64(queueId));
 
-                NotificationDetails innerPersonDB = notificationObj.NotificationDetails;
-                WacDetails accountDB = notificationObj.WacInfo;
+                NotificationDetails notificationDetails = notificationObj.NotificationDetails;
+                WacDetails wacDetails = notificationObj.WacInfo;
                 NotificationBehavior output = null;
 
-                if (innerPersonDB != null)
+                if (notificationDetails != null)
                 {
                     output = new NotificationBehavior()
                     {
-                        IsTakeOver = innerPersonDB.IsTakeOver,
-                        NotificationType = (NotificationType)Enum.Parse(typeof(NotificationType), innerPersonDB.NotificationType),
-                        PersistentDuration = innerPersonDB.PersistentDuration,
-                        NotificationTypeId = innerPersonDB.NotificationTypeId,
-                        Name = innerPersonDB.Name,
-                        QueueId = innerPersonDB.QueueId,
-                        Priority = innerPersonDB.Priority,
-                        TakeoverRequiredOnWacClick = innerPersonDB.TakeoverRequiredOnWacClick,
-                        IsCard = innerPersonDB.IsCard,
-                        IsWac = innerPersonDB.IsWac,
-                        CreatedTime = innerPersonDB.CreatedTime.ConvertToSystemDateTimeFromUnixTimeStamp()
+                        IsTakeOver = notificationDetails.IsTakeOver,
+                        NotificationType = (NotificationType)Enum.Parse(typeof(NotificationType), notificationDetails.NotificationType),
+                        PersistentDuration = notificationDetails.PersistentDuration,
+                        NotificationTypeId = notificationDetails.NotificationTypeId,
+                        Name = notificationDetails.Name,
+                        QueueId = notificationDetails.QueueId,
+                        Priority = notificationDetails.Priority,
+                        TakeoverRequiredOnWacClick = notificationDetails.TakeoverRequiredOnWacClick,
+                        IsCard = notificationDetails.IsCard,
+                        IsWac = notificationDetails.IsWac,
+                        CreatedTime = notificationDetails.CreatedTime.ConvertToSystemDateTimeFromUnixTimeStamp()
                     };
 
                     if (notificationObj.WacInfo != null)
                     {
-                        output.SnoozingDuration = accountDB.SnoozingDuration;
-                        output.ToastDuration = accountDB.ToastDuration;
-                        output.ButtonId = accountDB.ButtonId;
-                        output.HeroicImageFileName = accountDB.HeroicImageFileName;
-                        output.ReminderButtonId = accountDB.ReminderButtonId;
-                        output.SessionId = accountDB.SessionId;
-                        output.AdditionalId = accountDB.AdditionalId;
-                        output.ModifiedDate = !string.IsNullOrEmpty(accountDB.ModifiedTime.ToString()) ? Convert.ToInt64(accountDB.ModifiedTime).ConvertToSystemDateTimeFromUnixTimeStamp() : DateTime.Now;
-                        output.IsShownToUser = accountDB.IsShownToUser;
-                        output.Status = Enum.Parse<ENotificationStatus>(accountDB.Status);
-                        output.IsRemBtnActionReqForAddon = accountDB.IsRemBtnActionReqForAddon;
+                        output.SnoozingDuration = wacDetails.SnoozingDuration;
+                        output.ToastDuration = wacDetails.ToastDuration;
+                        output.ButtonId = wacDetails.ButtonId;
+                        output.HeroicImageFileName = wacDetails.HeroicImageFileName;
+                        output.ReminderButtonId = wacDetails.ReminderButtonId;
+                        output.SessionId = wacDetails.SessionId;
+                        output.AdditionalId = wacDetails.AdditionalId;
+                        output.ModifiedDate = !string.IsNullOrEmpty(wacDetails.ModifiedTime.ToString()) ? Convert.ToInt64(wacDetails.ModifiedTime).ConvertToSystemDateTimeFromUnixTimeStamp() : DateTime.Now;
+                        output.IsShownToUser = wacDetails.IsShownToUser;
+                        output.Status = Enum.Parse<ENotificationStatus>(wacDetails.Status);
+                        output.IsRemBtnActionReqForAddon = wacDetails.IsRemBtnActionReqForAddon;
                     }
                     return output;
                 }
@@ -472,29 +472,29 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
         {
             try
             {
-                NotificationDetails innerPersonDb = null;
+                NotificationDetails notificationDetails = null;
                 UnitOfWork.BeginTransaction();
 
                 if (string.IsNullOrWhiteSpace(additionId))
                 {
-                    innerPersonDb = this.UnitOfWork.Repository<NotificationDetails>().Read()?.OrderByDescending(x => x.QueueId)
+                    notificationDetails = this.UnitOfWork.Repository<NotificationDetails>().Read()?.OrderByDescending(x => x.QueueId)
                                                                         .FirstOrDefault(x => string.Equals(x.NotificationTypeId, notificationTypeId, StringComparison.InvariantCultureIgnoreCase));
                 }
                 else
                 {
-                    innerPersonDb = this.UnitOfWork.Repository<NotificationDetails>().Read()
-                        .Join(this.UnitOfWork.Repository<WacDetails>().Read(), nft => nft.QueueId, wac => wac.QueueId, (nft, wac) => new { nft, wac })
-                        .Where(c => string.Equals(c.nft.NotificationTypeId, notificationTypeId, StringComparison.InvariantCultureIgnoreCase) &&
+                    notificationDetails = this.UnitOfWork.Repository<NotificationDetails>().Read()
+                        .Join(this.UnitOfWork.Repository<WacDetails>().Read(), notification => notification.QueueId, wac => wac.QueueId, (notification, wac) => new { notification, wac })
+                        .Where(c => string.Equals(c.notification.NotificationTypeId, notificationTypeId, StringComparison.InvariantCultureIgnoreCase) &&
                                     string.Equals(c.wac.AdditionalId, additionId, StringComparison.InvariantCultureIgnoreCase) &&
                                     string.Equals(c.wac.Status, ENotificationStatus.In_Progress.ToString(), StringComparison.InvariantCultureIgnoreCase))
-                        .Select(c => c.nft)
+                        .Select(c => c.notification)
                         .FirstOrDefault();
                 }
 
                 UnitOfWork.CommitTransaction();
-                if (innerPersonDb != null)
+                if (notificationDetails != null)
                 {
-                    return innerPersonDb.QueueId;
+                    return notificationDetails.QueueId;
                 }
             }
             catch (Exception ex)
@@ -516,15 +516,15 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
             try
             {
                 UnitOfWork.BeginTransaction();
-                WacDetails accountDB = null;
-                NotificationDetails innerPersonDB = null;
+                WacDetails wacDetails = null;
+                NotificationDetails notificationDetails = null;
                 NotificationBehavior output = null;
 
                 if (!string.IsNullOrWhiteSpace(additionalId))
                 {
-                    accountDB = this.UnitOfWork.Repository<NotificationDetails>().Read()
-                        .Join(this.UnitOfWork.Repository<WacDetails>().Read(), nft => nft.QueueId, wac => wac.QueueId, (nft, wac) => new { nft, wac })
-                        .Where(c => string.Equals(c.nft.Name, notificationName, StringComparison.InvariantCultureIgnoreCase) &&
+                    wacDetails = this.UnitOfWork.Repository<NotificationDetails>().Read()
+                        .Join(this.UnitOfWork.Repository<WacDetails>().Read(), notification => notification.QueueId, wac => wac.QueueId, (notification, wac) => new { notification, wac })
+                        .Where(c => string.Equals(c.notification.Name, notificationName, StringComparison.InvariantCultureIgnoreCase) &&
                                     string.Equals(c.wac.AdditionalId, additionalId, StringComparison.InvariantCultureIgnoreCase) &&
                                     string.Equals(c.wac.Status, ENotificationStatus.In_Progress.ToString(), StringComparison.InvariantCultureIgnoreCase))
                         .Select(c => c.wac)
@@ -532,47 +532,47 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
                 }
                 else
                 {
-                    accountDB = this.UnitOfWork.Repository<NotificationDetails>().Read()
-                            .Join(this.UnitOfWork.Repository<WacDetails>().Read(), nft => nft.QueueId, wac => wac.QueueId, (nft, wac) => new { nft, wac })
-                            .Where(c => string.Equals(c.nft.Name, notificationName, StringComparison.InvariantCultureIgnoreCase) &&
+                    wacDetails = this.UnitOfWork.Repository<NotificationDetails>().Read()
+                            .Join(this.UnitOfWork.Repository<WacDetails>().Read(), notification => notification.QueueId, wac => wac.QueueId, (notification, wac) => new { notification, wac })
+                            .Where(c => string.Equals(c.notification.Name, notificationName, StringComparison.InvariantCultureIgnoreCase) &&
                                         string.Equals(c.wac.Status, ENotificationStatus.In_Progress.ToString(), StringComparison.InvariantCultureIgnoreCase))
                         .Select(c => c.wac)
                         .FirstOrDefault();
                 }
 
-                if (accountDB != null)
+                if (wacDetails != null)
                 {
-                    innerPersonDB = this.UnitOfWork.Repository<NotificationDetails>().Read()?.FirstOrDefault(x => x.QueueId == accountDB.QueueId);
+                    notificationDetails = this.UnitOfWork.Repository<NotificationDetails>().Read()?.FirstOrDefault(x => x.QueueId == wacDetails.QueueId);
                 }
                 else
                 {
-                    innerPersonDB = this.UnitOfWork.Repository<NotificationDetails>().Read()?.FirstOrDefault(x => x.Name == notificationName);
+                    notificationDetails = this.UnitOfWork.Repository<NotificationDetails>().Read()?.FirstOrDefault(x => x.Name == notificationName);
                 }
 
                 UnitOfWork.CommitTransaction();
-                if (innerPersonDB != null)
+                if (notificationDetails != null)
                 {
                     output = new NotificationBehavior()
                     {
-                        IsTakeOver = innerPersonDB.IsTakeOver,
-                        NotificationType = (NotificationType)Enum.Parse(typeof(NotificationType), innerPersonDB.NotificationType),
-                        PersistentDuration = innerPersonDB.PersistentDuration,
+                        IsTakeOver = notificationDetails.IsTakeOver,
+                        NotificationType = (NotificationType)Enum.Parse(typeof(NotificationType), notificationDetails.NotificationType),
+                        PersistentDuration = notificationDetails.PersistentDuration,
                         Description = string.Empty,
                         Title = string.Empty,
-                        NotificationTypeId = innerPersonDB.NotificationTypeId,
-                        Name = innerPersonDB.Name,
-                        QueueId = innerPersonDB.QueueId,
-                        TakeoverRequiredOnWacClick = innerPersonDB.TakeoverRequiredOnWacClick,
+                        NotificationTypeId = notificationDetails.NotificationTypeId,
+                        Name = notificationDetails.Name,
+                        QueueId = notificationDetails.QueueId,
+                        TakeoverRequiredOnWacClick = notificationDetails.TakeoverRequiredOnWacClick,
                     };
-                    if (accountDB != null)
+                    if (wacDetails != null)
                     {
-                        output.SnoozingDuration = accountDB.SnoozingDuration;
-                        output.ToastDuration = accountDB.ToastDuration;
-                        output.ButtonId = accountDB.ButtonId;
-                        output.HeroicImageFileName = accountDB.HeroicImageFileName;
-                        output.ReminderButtonId = accountDB.ReminderButtonId;
-                        output.ModifiedDate = !string.IsNullOrEmpty(accountDB.ModifiedTime.ToString()) ? Convert.ToInt64(accountDB.ModifiedTime).ConvertToSystemDateTimeFromUnixTimeStamp() : DateTime.Now;
-                        output.IsShownToUser = accountDB.IsShownToUser;
+                        output.SnoozingDuration = wacDetails.SnoozingDuration;
+                        output.ToastDuration = wacDetails.ToastDuration;
+                        output.ButtonId = wacDetails.ButtonId;
+                        output.HeroicImageFileName = wacDetails.HeroicImageFileName;
+                        output.ReminderButtonId = wacDetails.ReminderButtonId;
+                        output.ModifiedDate = !string.IsNullOrEmpty(wacDetails.ModifiedTime.ToString()) ? Convert.ToInt64(wacDetails.ModifiedTime).ConvertToSystemDateTimeFromUnixTimeStamp() : DateTime.Now;
+                        output.IsShownToUser = wacDetails.IsShownToUser;
                     }
                     return output;
                 }
@@ -601,20 +601,20 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
                                                   .Where(x => x.ActionTaken == EActionTaken.Generated.ToString() || x.ActionTaken == EActionTaken.Waiting.ToString())
                                                   .OrderBy(x => x.Priority);
 
-                foreach (var takeover in notification)
+                foreach (var notificationDetails in notification)
                 {
-                    var takeop = this.UnitOfWork.Repository<TakeOverNotification>().Read().FirstOrDefault(x => x.QueueId == takeover.QueueId);
-                    if (takeop != null &&
-                        (takeover.ActionTaken == EActionTaken.Generated.ToString() || takeop.ModifiedTime.ConvertToSystemDateTimeFromUnixTimeStamp().AddHours(24) < DateTime.Now))
+                    var takeOverNotification = this.UnitOfWork.Repository<TakeOverNotification>().Read().FirstOrDefault(x => x.QueueId == notificationDetails.QueueId);
+                    if (takeOverNotification != null &&
+                        (notificationDetails.ActionTaken == EActionTaken.Generated.ToString() || takeOverNotification.ModifiedTime.ConvertToSystemDateTimeFromUnixTimeStamp().AddHours(24) < DateTime.Now))
                     {
                         takeOverNotifications.Add(new TakeOverNotificationDetails()
                         {
-                            NotificationId = takeover.NotificationTypeId,
-                            NotificationType = (NotificationType)Enum.Parse(typeof(NotificationType), takeover.NotificationType),
-                            Category = (ETakeOverNotification)Enum.Parse(typeof(ETakeOverNotification), takeop.Category),
-                            Priority = takeover.Priority,
-                            LastModifiedTime = takeop.ModifiedTime,
-                            QueueId = takeover.QueueId,
+                            NotificationId = notificationDetails.NotificationTypeId,
+                            NotificationType = (NotificationType)Enum.Parse(typeof(NotificationType), notificationDetails.NotificationType),
+                            Category = (ETakeOverNotification)Enum.Parse(typeof(ETakeOverNotification), takeOverNotification.Category),
+                            Priority = notificationDetails.Priority,
+                            LastModifiedTime = takeOverNotification.ModifiedTime,
+                            QueueId = notificationDetails.QueueId,
 
                         });
                     }
@@ -702,11 +702,11 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
 
                 UnitOfWork.BeginTransaction();
 
-                var status = this.UnitOfWork.Repository<WacDetails>().Read()?.FirstOrDefault(x => string.Equals(x.AdditionalId, additionalId, StringComparison.InvariantCultureIgnoreCase));
+                var wacDetails = this.UnitOfWork.Repository<WacDetails>().Read()?.FirstOrDefault(x => string.Equals(x.AdditionalId, additionalId, StringComparison.InvariantCultureIgnoreCase));
 
-                if (status != null)
+                if (wacDetails != null)
                 {
-                    notificationDetails = this.UnitOfWork.Repository<NotificationDetails>().Read()?.FirstOrDefault(x => x.QueueId == status.QueueId);
+                    notificationDetails = this.UnitOfWork.Repository<NotificationDetails>().Read()?.FirstOrDefault(x => x.QueueId == wacDetails.QueueId);
                 }
 
                 UnitOfWork.CommitTransaction();
@@ -845,14 +845,14 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
         /// <returns>List of Notification Details.</returns>
         public IEnumerable<NotificationBehavior> GetAllValidNotifications()
         {
-            List<NotificationBehavior> notificationDetails = new List<NotificationBehavior>();
+            List<NotificationBehavior> notificationBehaviors = new List<NotificationBehavior>();
             try
             {
                 UnitOfWork.BeginTransaction();
                 //select all except Taken action notification details.
-                var personalizationData = UnitOfWork.Repository<WacDetails>().Read()?
+                var wacDetails = UnitOfWork.Repository<WacDetails>().Read()?
                                                     .Where(x => x.Status == (ENotificationStatus.In_Progress).ToString());
-                notificationDetails = GetNotificationBehaviorsFromNotificationDetails(personalizationData);
+                notificationBehaviors = GetNotificationBehaviorsFromNotificationDetails(wacDetails);
                 UnitOfWork.CommitTransaction();
             }
             catch (Exception ex)
@@ -860,7 +860,7 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
                 Logger.Error("An exception occured While getting pending addon: " + ex.Message);
                 this.UnitOfWork.RollbackTransaction();
             }
-            return notificationDetails;
+            return notificationBehaviors;
         }
 
 
@@ -876,10 +876,10 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
             {
                 UnitOfWork.BeginTransaction();
                 //select all except Taken action notification details.
-                var notificationDetails = UnitOfWork.Repository<WacDetails>().Read()?
+                var wacDetails = UnitOfWork.Repository<WacDetails>().Read()?
                                                          .Where(x => x.Status == (ENotificationStatus.In_Progress).ToString()
                                                                      && x.IsShownToUser == false && x.IsDeferRetry == false);
-                notificationBehaviors = GetNotificationBehaviorsFromNotificationDetails(notificationDetails);
+                notificationBehaviors = GetNotificationBehaviorsFromNotificationDetails(wacDetails);
                 UnitOfWork.CommitTransaction();
             }
             catch (Exception ex)
@@ -893,17 +893,17 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
         /// <summary>
         /// Method to get NotificationBehaviors from NotificationDetails.
         /// </summary>
-        /// <param name="notificationDetails">notification details</param>
+        /// <param name="wacDetails">wac details</param>
         /// <returns>Notification Behaviors</returns>
-        private List<NotificationBehavior> GetNotificationBehaviorsFromNotificationDetails(IEnumerable<WacDetails> notificationDetails)
+        private List<NotificationBehavior> GetNotificationBehaviorsFromNotificationDetails(IEnumerable<WacDetails> wacDetails)
         {
             List<NotificationBehavior> notificationBehaviors = null;
 
-            if (notificationDetails != null)
+            if (wacDetails != null)
             {
                 //Map the take over notification details
                 notificationBehaviors = new();
-                foreach (var item in notificationDetails)
+                foreach (var item in wacDetails)
                 {
                     var notification = UnitOfWork.Repository<NotificationDetails>().Read()?.FirstOrDefault(x => x.QueueId == item.QueueId);
                     if (notification != null)
@@ -944,20 +944,20 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
         /// <returns>Retrieved Value</returns>
         public string GetAppSettingValue(EAppSetting appSetting)
         {
-            AppSettings objData;
+            AppSettings setting;
             string value = string.Empty;
             bool isSecret = appSetting == EAppSetting.RandomSecureKey;
             try
             {
                 UnitOfWork.BeginTransaction();
-                objData = UnitOfWork.Repository<AppSettings>().Read()?.FirstOrDefault(x => x.Key == appSetting.ToString());
+                setting = UnitOfWork.Repository<AppSettings>().Read()?.FirstOrDefault(x => x.Key == appSetting.ToString());
                 UnitOfWork.CommitTransaction();
 
-                if (objData != null)
+                if (setting != null)
                 {
                     //Check if the data is encrypted
-                    value = objData.IsEncrypted ? DecryptSaString(objData.Value) : objData.Value;
-                    isSecret = isSecret || objData.IsEncrypted;
+                    value = setting.IsEncrypted ? DecryptSaString(setting.Value) : setting.Value;
+                    isSecret = isSecret || setting.IsEncrypted;
                 }
             }
             catch (Exception ex)
@@ -984,9 +984,9 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
             try
             {
                 UnitOfWork.BeginTransaction();
-                var objvalue = UnitOfWork.Repository<AppSettings>().Read()?.FirstOrDefault(x => x.Key == EAppSetting.RandomSecureKey.ToString())?.Value;
+                var secureKey = UnitOfWork.Repository<AppSettings>().Read()?.FirstOrDefault(x => x.Key == EAppSetting.RandomSecureKey.ToString())?.Value;
                 UnitOfWork.CommitTransaction();
-                return objvalue;
+                return secureKey;
             }
             catch (Exception ex)
             {
@@ -1045,14 +1045,14 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
             try
             {
                 UnitOfWork.BeginTransaction();
-                var objData = UnitOfWork.Repository<AppSettings>().Read()?.FirstOrDefault(x => x.Key.Equals(appSetting.ToString(), StringComparison.InvariantCultureIgnoreCase));
+                var setting = UnitOfWork.Repository<AppSettings>().Read()?.FirstOrDefault(x => x.Key.Equals(appSetting.ToString(), StringComparison.InvariantCultureIgnoreCase));
 
-                if (objData != null)
+                if (setting != null)
                 {
                     //Update the DB
-                    objData.Value = needsEncryption ? EncryptSaString(value) : value;
-                    objData.IsEncrypted = needsEncryption;
-                    objData.ModifiedTime = DateTime.Now.ToUnixTimeStamp();
+                    setting.Value = needsEncryption ? EncryptSaString(value) : value;
+                    setting.IsEncrypted = needsEncryption;
+                    setting.ModifiedTime = DateTime.Now.ToUnixTimeStamp();
                     Logger.Debug($"Updating AppSetting value of {appSetting} value as {loggedValue}");
                 }
                 else
@@ -1097,11 +1097,11 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
 
                 UnitOfWork.BeginTransaction();
 
-                var takeOvertableData = UnitOfWork.Repository<TakeOverNotification>().Read()?.Where(x => x.QueueId == queueId);
+                var takeOverNotifications = UnitOfWork.Repository<TakeOverNotification>().Read()?.Where(x => x.QueueId == queueId);
 
-                if (takeOvertableData != null && takeOvertableData.Any())
+                if (takeOverNotifications != null && takeOverNotifications.Any())
                 {
-                    UnitOfWork.Repository<TakeOverNotification>().Delete(takeOvertableData);
+                    UnitOfWork.Repository<TakeOverNotification>().Delete(takeOverNotifications);
                 }
 
                 TakeOverNotification takeOverNotificationObj = new ()
@@ -1157,23 +1157,23 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
                     UnitOfWork.Repository<AddOnFileDetails>().Delete(fileDetails);
                 }
 
-                var takeOvertableData = UnitOfWork.Repository<TakeOverNotification>().Read()?.FirstOrDefault(x => x.QueueId == queueId);
-                if (takeOvertableData != null)
+                var takeOverNotification = UnitOfWork.Repository<TakeOverNotification>().Read()?.FirstOrDefault(x => x.QueueId == queueId);
+                if (takeOverNotification != null)
                 {
-                    UnitOfWork.Repository<TakeOverNotification>().Delete(takeOvertableData);
+                    UnitOfWork.Repository<TakeOverNotification>().Delete(takeOverNotification);
                 }
 
-                var cardtableData = UnitOfWork.Repository<CardDetails>().Read()?.FirstOrDefault(x => x.QueueId == queueId);
-                if (cardtableData != null)
+                var cardDetails = UnitOfWork.Repository<CardDetails>().Read()?.FirstOrDefault(x => x.QueueId == queueId);
+                if (cardDetails != null)
                 {
-                    UnitOfWork.Repository<CardDetails>().Delete(cardtableData);
+                    UnitOfWork.Repository<CardDetails>().Delete(cardDetails);
                 }
 
-                WacDetails personalizedtableData = null;
+                WacDetails wacDetails = null;
 
                 if (!string.IsNullOrWhiteSpace(additionalId))
                 {
-                    personalizedtableData = UnitOfWork.Repository<WacDetails>().Read()?
+                    wacDetails = UnitOfWork.Repository<WacDetails>().Read()?
                         .FirstOrDefault(x => x.QueueId == queueId &&
                             inActiveState.Any(inActive => string.Equals(inActive, x.Status, StringComparison.InvariantCultureIgnoreCase)) &&
                             string.Equals(x.AdditionalId, additionalId, StringComparison.InvariantCultureIgnoreCase)
@@ -1181,15 +1181,15 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
                 }
                 else
                 {
-                    personalizedtableData = UnitOfWork.Repository<WacDetails>().Read()?.FirstOrDefault(x => x.QueueId == queueId && inActiveState.Any(inActive => string.Equals(inActive, x.Status, StringComparison.InvariantCultureIgnoreCase)));
+                    wacDetails = UnitOfWork.Repository<WacDetails>().Read()?.FirstOrDefault(x => x.QueueId == queueId && inActiveState.Any(inActive => string.Equals(inActive, x.Status, StringComparison.InvariantCultureIgnoreCase)));
                 }
 
 
-                if (personalizedtableData != null)
+                if (wacDetails != null)
                 {
-                    UnitOfWork.Repository<WacDetails>().Delete(personalizedtableData);
-                    var notificationdata = UnitOfWork.Repository<NotificationDetails>().Read()?.FirstOrDefault(x => x.QueueId == queueId);
-                    UnitOfWork.Repository<NotificationDetails>().Delete(notificationdata);
+                    UnitOfWork.Repository<WacDetails>().Delete(wacDetails);
+                    var notificationDetails = UnitOfWork.Repository<NotificationDetails>().Read()?.FirstOrDefault(x => x.QueueId == queueId);
+                    UnitOfWork.Repository<NotificationDetails>().Delete(notificationDetails);
                 }
 
                 //for addon notifications.
@@ -1423,9 +1423,9 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
                 {
                     // Select the wac notification including additional id
                     wacDetails = this.UnitOfWork.Repository<NotificationDetails>().Read()
-                                .Join(this.UnitOfWork.Repository<WacDetails>().Read(), nft => nft.QueueId, wac => wac.QueueId, (nft, wac) => new { nft, wac })
+                                .Join(this.UnitOfWork.Repository<WacDetails>().Read(), notification => notification.QueueId, wac => wac.QueueId, (notification, wac) => new { notification, wac })
                                 .Where(c => c.wac.Status.Equals(ENotificationStatus.In_Progress.ToString()) &&
-                                        string.Equals(c.nft.NotificationTypeId, notificationBehavior.NotificationTypeId.ToString(), StringComparison.InvariantCultureIgnoreCase) &&
+                                        string.Equals(c.notification.NotificationTypeId, notificationBehavior.NotificationTypeId.ToString(), StringComparison.InvariantCultureIgnoreCase) &&
                                         string.Equals(c.wac.AdditionalId, notificationBehavior.AdditionalId.ToString(), StringComparison.InvariantCultureIgnoreCase))
                                 .Select(c => c.wac).FirstOrDefault();
                 }
@@ -1433,9 +1433,9 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
                 {
                     // Select the wac notification without additional id
                     wacDetails = this.UnitOfWork.Repository<NotificationDetails>().Read()
-                         .Join(this.UnitOfWork.Repository<WacDetails>().Read(), nft => nft.QueueId, wac => wac.QueueId, (nft, wac) => new { nft, wac })
+                         .Join(this.UnitOfWork.Repository<WacDetails>().Read(), notification => notification.QueueId, wac => wac.QueueId, (notification, wac) => new { notification, wac })
                          .Where(c => string.Equals(c.wac.Status, ENotificationStatus.In_Progress.ToString()) &&
-                                    string.Equals(c.nft.NotificationTypeId, notificationBehavior.NotificationTypeId.ToString(), StringComparison.InvariantCultureIgnoreCase))
+                                    string.Equals(c.notification.NotificationTypeId, notificationBehavior.NotificationTypeId.ToString(), StringComparison.InvariantCultureIgnoreCase))
                          .Select(c => c.wac)
                          .FirstOrDefault();
                 }
@@ -1556,9 +1556,9 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
                 }
                 UnitOfWork.BeginTransaction();
 
-                var notifyData = this.UnitOfWork.Repository<WacDetails>().Read().FirstOrDefault(x => x.QueueId == queueId);
+                var wacDetails = this.UnitOfWork.Repository<WacDetails>().Read().FirstOrDefault(x => x.QueueId == queueId);
 
-                if (notifyData == null)
+                if (wacDetails == null)
                 {
                     UnitOfWork.Repository<WacDetails>().Create(new WacDetails()
                     {
@@ -1581,11 +1581,11 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
                 }
                 else
                 {
-                    notifyData.ModifiedTime = DateTime.Now.ToUnixTimeStamp();
-                    notifyData.IsShownToUser = false;
-                    notifyData.IsClicked = false;
-                    notifyData.Status = ENotificationStatus.In_Progress.ToString();
-                    notifyData.AdditionalId = notificationBehavior.AdditionalId;
+                    wacDetails.ModifiedTime = DateTime.Now.ToUnixTimeStamp();
+                    wacDetails.IsShownToUser = false;
+                    wacDetails.IsClicked = false;
+                    wacDetails.Status = ENotificationStatus.In_Progress.ToString();
+                    wacDetails.AdditionalId = notificationBehavior.AdditionalId;
                 }
 
                 UnitOfWork.CommitTransaction();
@@ -1601,14 +1601,14 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
         /// <summary>
         /// Gets the last notification queue identifier details.
         /// </summary>
-        /// <returns>Queue identifier details object IQueryable<InnerPersonDB>.</returns>
+        /// <returns>Queue identifier details object IQueryable<NotificationDetails>.</returns>
         private IEnumerable<NotificationDetails> GetLastNotificationQueueId()
         {
-            IEnumerable<NotificationDetails> queuIdEdmaycollection = null;
+            IEnumerable<NotificationDetails> notificationDetails = null;
             try
             {
                 UnitOfWork.BeginTransaction();
-                queuIdEdmaycollection = UnitOfWork.Repository<NotificationDetails>().Read()?.OrderByDescending(x => x.QueueId);
+                notificationDetails = UnitOfWork.Repository<NotificationDetails>().Read()?.OrderByDescending(x => x.QueueId);
                 UnitOfWork.CommitTransaction();
             }
             catch (Exception ex)
@@ -1616,7 +1616,7 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
                 Logger.Error("An exception occurred while fetching Last Notification Queue Id : " + ex.Message);
                 this.UnitOfWork.RollbackTransaction();
             }
-            return queuIdEdmaycollection;
+            return notificationDetails;
         }
 
         /// <summary>
@@ -1669,28 +1669,28 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
                 UnitOfWork.BeginTransaction();
 
                 // Set the action taken for the notification based on the new status.
-                var takeoverObj = this.UnitOfWork.Repository<NotificationDetails>().Read()?.FirstOrDefault(x => x.QueueId == queueId);
+                var notificationDetails = this.UnitOfWork.Repository<NotificationDetails>().Read()?.FirstOrDefault(x => x.QueueId == queueId);
 
-                if (takeoverObj != null)
+                if (notificationDetails != null)
                 {
-                    if (!takeoverObj.IsTakeOver)
+                    if (!notificationDetails.IsTakeOver)
                     {
-                        takeoverObj.ActionTaken = newStatus == ENotificationStatus.UnInstalled ? EActionTaken.Acknowledged.ToString() : EActionTaken.Generated.ToString();
+                        notificationDetails.ActionTaken = newStatus == ENotificationStatus.UnInstalled ? EActionTaken.Acknowledged.ToString() : EActionTaken.Generated.ToString();
                     }
                     status = true;
 
 
-                    if (takeoverObj.IsWac)
+                    if (notificationDetails.IsWac)
                     {
                         // Update the status for the notification in wac details table
-                        var personalizedObj = this.UnitOfWork.Repository<WacDetails>().Read()?.FirstOrDefault(x => x.QueueId == queueId);
+                        var wacDetails = this.UnitOfWork.Repository<WacDetails>().Read()?.FirstOrDefault(x => x.QueueId == queueId);
                         // if personalized object is not null, update the values
-                        if (personalizedObj != null)
+                        if (wacDetails != null)
                         {
-                            personalizedObj.Status = newStatus.ToString();
-                            personalizedObj.IsClicked = isClicked;
-                            personalizedObj.ModifiedTime = DateTime.Now.ToUnixTimeStamp();
-                            personalizedObj.IsShownToUser = isShowToUser;
+                            wacDetails.Status = newStatus.ToString();
+                            wacDetails.IsClicked = isClicked;
+                            wacDetails.ModifiedTime = DateTime.Now.ToUnixTimeStamp();
+                            wacDetails.IsShownToUser = isShowToUser;
                             status = true;
                         }
                     }
@@ -2049,22 +2049,22 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
 
                 var notification = this.UnitOfWork.Repository<NotificationDetails>().Read()
                                                   .Where(x => x.ActionTaken == EActionTaken.Generated.ToString() || x.ActionTaken == EActionTaken.Waiting.ToString());
-                foreach (var noftObj in notification)
+                foreach (var notificationDetails in notification)
                 {
-                    var dBObj = this.UnitOfWork.Repository<CardDetails>().Read().FirstOrDefault(x => x.QueueId == noftObj.QueueId);
-                    if (dBObj != null)
+                    var card = this.UnitOfWork.Repository<CardDetails>().Read().FirstOrDefault(x => x.QueueId == notificationDetails.QueueId);
+                    if (card != null)
                     {
                         cardDetails.Add(new DomainModel.CardDetails()
                         {
-                            ID = dBObj.Id,
-                            NotificationTypeId = noftObj.NotificationTypeId,
-                            Name = noftObj.Name,
-                            Action = (EActionTaken)Enum.Parse(typeof(EActionTaken), noftObj.ActionTaken),
-                            Priority = noftObj.Priority,
-                            LastModifiedTime = dBObj.ModifiedTime,
-                            QueueId = noftObj.QueueId,
-                            NotificationType = (NotificationType)Enum.Parse(typeof(NotificationType), noftObj.NotificationType),
-                            AdditionalData = dBObj.AdditionalData != null ? JsonSerializer.Deserialize<Dictionary<string, string>>(dBObj.AdditionalData, JsonSerializerOptionsUtility.JsonSerializeFalseWriteOptions()) : null
+                            ID = card.Id,
+                            NotificationTypeId = notificationDetails.NotificationTypeId,
+                            Name = notificationDetails.Name,
+                            Action = (EActionTaken)Enum.Parse(typeof(EActionTaken), notificationDetails.ActionTaken),
+                            Priority = notificationDetails.Priority,
+                            LastModifiedTime = card.ModifiedTime,
+                            QueueId = notificationDetails.QueueId,
+                            NotificationType = (NotificationType)Enum.Parse(typeof(NotificationType), notificationDetails.NotificationType),
+                            AdditionalData = card.AdditionalData != null ? JsonSerializer.Deserialize<Dictionary<string, string>>(card.AdditionalData, JsonSerializerOptionsUtility.JsonSerializeFalseWriteOptions()) : null
                         });
                     }
                 }
@@ -2168,13 +2168,13 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
             try
             {
                 UnitOfWork.BeginTransaction();
-                var objData = UnitOfWork.Repository<CardDetails>().Read()?.FirstOrDefault(x => x.Id == cardId);
+                var cardDetails = UnitOfWork.Repository<CardDetails>().Read()?.FirstOrDefault(x => x.Id == cardId);
 
-                if (objData != null)
+                if (cardDetails != null)
                 {
-                    var notificationObj = UnitOfWork.Repository<NotificationDetails>().Read()?.FirstOrDefault(x => x.QueueId == objData.QueueId);
+                    var notificationObj = UnitOfWork.Repository<NotificationDetails>().Read()?.FirstOrDefault(x => x.QueueId == cardDetails.QueueId);
                     //Update the valid entry and make it waiting for react.
-                    objData.ModifiedTime = DateTime.Now.ToUnixTimeStamp();
+                    cardDetails.ModifiedTime = DateTime.Now.ToUnixTimeStamp();
                     if (notificationObj != null)
                     {
                         notificationObj.ActionTaken = eActionTaken.ToString();
@@ -2204,19 +2204,19 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
             {
                 UnitOfWork.BeginTransaction();
 
-                var objData = UnitOfWork.Repository<NotificationDetails>().Read()?
+                var notificationDetails = UnitOfWork.Repository<NotificationDetails>().Read()?
                                          .FirstOrDefault(x => x.NotificationTypeId == notificationTypeId);
 
-                if (objData != null)
+                if (notificationDetails != null)
                 {
-                    var cardObj = UnitOfWork.Repository<CardDetails>().Read()?.OrderByDescending(x => x.QueueId).FirstOrDefault(x => x.QueueId == objData.QueueId);
+                    var cardObj = UnitOfWork.Repository<CardDetails>().Read()?.OrderByDescending(x => x.QueueId).FirstOrDefault(x => x.QueueId == notificationDetails.QueueId);
 
                     //Update the valid entry and make it waiting for react.
                     if (cardObj != null)
                     {
                         cardObj.ModifiedTime = DateTime.Now.ToUnixTimeStamp();
                     }
-                    objData.ActionTaken = eActionTaken.ToString();
+                    notificationDetails.ActionTaken = eActionTaken.ToString();
                 }
                 UnitOfWork.CommitTransaction();
                 return true;
@@ -2238,31 +2238,31 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
         /// <returns>Notification Data including Takeover,Card,normal</returns>
         private NotificationData GetNotificationData(string notificationTypeId = "", long queueId = 0)
         {
-            NotificationData objDataContainer = new();
+            NotificationData notificationData = new();
             try
             {
                 UnitOfWork.BeginTransaction();
 
-                NotificationDetails objData = null;
+                NotificationDetails notificationDetails = null;
 
                 if (!string.IsNullOrEmpty(notificationTypeId))
                 {
                     //Get the notification details using the notification
-                    objData = UnitOfWork.Repository<NotificationDetails>().Read()?.FirstOrDefault(x => x.NotificationTypeId == notificationTypeId);
+                    notificationDetails = UnitOfWork.Repository<NotificationDetails>().Read()?.FirstOrDefault(x => x.NotificationTypeId == notificationTypeId);
                 }
                 else if (queueId > 0)
                 {
                     //Get the notification details using the queueId
-                    objData = UnitOfWork.Repository<NotificationDetails>().Read()?.FirstOrDefault(x => x.QueueId == queueId);
+                    notificationDetails = UnitOfWork.Repository<NotificationDetails>().Read()?.FirstOrDefault(x => x.QueueId == queueId);
                 }
 
-                if (objData != null)
+                if (notificationDetails != null)
                 {
                     //Get all the response for notification details, card, takeover
-                    objDataContainer.NotificationDetails = objData;
-                    objDataContainer.TakeOverInfo = UnitOfWork.Repository<TakeOverNotification>().Read()?.FirstOrDefault(x => x.QueueId == objData.QueueId);
-                    objDataContainer.CardInfo = UnitOfWork.Repository<CardDetails>().Read()?.FirstOrDefault(x => x.QueueId == objData.QueueId);
-                    objDataContainer.WacInfo = UnitOfWork.Repository<WacDetails>().Read()?.FirstOrDefault(x => x.QueueId == objData.QueueId);
+                    notificationData.NotificationDetails = notificationDetails;
+                    notificationData.TakeOverInfo = UnitOfWork.Repository<TakeOverNotification>().Read()?.FirstOrDefault(x => x.QueueId == notificationDetails.QueueId);
+                    notificationData.CardInfo = UnitOfWork.Repository<CardDetails>().Read()?.FirstOrDefault(x => x.QueueId == notificationDetails.QueueId);
+                    notificationData.WacInfo = UnitOfWork.Repository<WacDetails>().Read()?.FirstOrDefault(x => x.QueueId == notificationDetails.QueueId);
                 }
 
                 UnitOfWork.CommitTransaction();
@@ -2274,7 +2274,7 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
             }
 
             // return empty value even on exception
-            return objDataContainer;
+            return notificationData;
 
         }
 
@@ -2400,22 +2400,22 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
                     UnitOfWork.BeginTransaction();
 
                     long queueId = notificationData.NotificationDetails.QueueId;
-                    var takeOvertableData = UnitOfWork.Repository<TakeOverNotification>().Read()?.FirstOrDefault(x => x.QueueId == queueId);
-                    if (takeOvertableData != null)
+                    var takeOverNotification = UnitOfWork.Repository<TakeOverNotification>().Read()?.FirstOrDefault(x => x.QueueId == queueId);
+                    if (takeOverNotification != null)
                     {
-                        UnitOfWork.Repository<TakeOverNotification>().Delete(takeOvertableData);
+                        UnitOfWork.Repository<TakeOverNotification>().Delete(takeOverNotification);
                     }
 
-                    var cardtableData = UnitOfWork.Repository<CardDetails>().Read()?.FirstOrDefault(x => x.QueueId == queueId);
-                    if (cardtableData != null)
+                    var cardDetails = UnitOfWork.Repository<CardDetails>().Read()?.FirstOrDefault(x => x.QueueId == queueId);
+                    if (cardDetails != null)
                     {
-                        UnitOfWork.Repository<CardDetails>().Delete(cardtableData);
+                        UnitOfWork.Repository<CardDetails>().Delete(cardDetails);
                     }
 
-                    var personalizedtableData = UnitOfWork.Repository<WacDetails>().Read()?.FirstOrDefault(x => x.QueueId == queueId);
-                    if (personalizedtableData != null)
+                    var wacDetails = UnitOfWork.Repository<WacDetails>().Read()?.FirstOrDefault(x => x.QueueId == queueId);
+                    if (wacDetails != null)
                     {
-                        UnitOfWork.Repository<WacDetails>().Delete(personalizedtableData);
+                        UnitOfWork.Repository<WacDetails>().Delete(wacDetails);
                     }
 
                     UnitOfWork.Repository<NotificationDetails>().Delete(notificationData.NotificationDetails);
@@ -2471,12 +2471,12 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
             try
             {
                 UnitOfWork.BeginTransaction();
-                var objData = UnitOfWork.Repository<AppSettings>().Read()?.FirstOrDefault(x => x.Key == appSetting.ToString());
+                var setting = UnitOfWork.Repository<AppSettings>().Read()?.FirstOrDefault(x => x.Key == appSetting.ToString());
 
-                if (objData != null)
+                if (setting != null)
                 {
                     //Delete from the DB
-                    UnitOfWork.Repository<AppSettings>().Delete(objData);
+                    UnitOfWork.Repository<AppSettings>().Delete(setting);
                 }
 
                 UnitOfWork.CommitTransaction();
@@ -2562,8 +2562,8 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
             {
                 List<string> notificationIds = new();
                 UnitOfWork.BeginTransaction();
-                var addonObjs = UnitOfWork.Repository<AddOnNotification>().Read()?.Select(x => x.NotificationId);
-                addonObjs?.Distinct().ToList().ForEach(x => notificationIds.Add(x));
+                var storedIds = UnitOfWork.Repository<AddOnNotification>().Read()?.Select(x => x.NotificationId);
+                storedIds?.Distinct().ToList().ForEach(x => notificationIds.Add(x));
                 UnitOfWork.CommitTransaction();
                 return notificationIds;
             }
@@ -2585,8 +2585,8 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
             {
                 List<string> notificationIds = new();
                 UnitOfWork.BeginTransaction();
-                var addonObjs = UnitOfWork.Repository<NotificationDetails>().Read()?.Select(x => x.NotificationTypeId);
-                addonObjs?.Distinct().ToList().ForEach(x => notificationIds.Add(x));
+                var storedIds = UnitOfWork.Repository<NotificationDetails>().Read()?.Select(x => x.NotificationTypeId);
+                storedIds?.Distinct().ToList().ForEach(x => notificationIds.Add(x));
                 UnitOfWork.CommitTransaction();
                 return notificationIds;
             }
