@@ -100,14 +100,14 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
                 var addOnObj = new AddOnNotification();
                 notificationInput.CopyTo(addOnObj);
                 addOnObj.NotificationId = notificationId;
-                addOnObj.AddOnName = ((ActionResult)notificationInput).AddOnName;
-                addOnObj.NoOfClicks = ((ActionResult)notificationInput).NoOfClicks;
+                addOnObj.AddOnName = notificationInput.AddOnName;
+                addOnObj.NoOfClicks = notificationInput.NoOfClicks;
                 addOnObj.ModifiedTime = DateTime.Now.ToUnixTimeStamp();
                 addOnObj.ExpiryDate = notificationInput.ExpiryDate.ToUnixTimeStamp();
                 addOnObj.AddOnStatus = ENotificationStatus.In_Progress.ToString();
                 addOnObj.CampaignType = notificationInput.CampaignType.ToString();
-                addOnObj.NextActionPeriod = ((ActionResult)notificationInput).NextActionPeriod.ToString();
-                addOnObj.NextTriggerPointInHours = ((ActionResult)notificationInput).NextTriggerPointInHours;
+                addOnObj.NextActionPeriod = notificationInput.NextActionPeriod.ToString();
+                addOnObj.NextTriggerPointInHours = notificationInput.NextTriggerPointInHours;
                 UnitOfWork.Repository<AddOnNotification>().Create(addOnObj);
 
                 UnitOfWork.CommitTransaction();
