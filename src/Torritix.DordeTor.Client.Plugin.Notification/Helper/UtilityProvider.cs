@@ -573,7 +573,7 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
         private static bool IsAddOnPredefined(string notificationId)
         {
             bool isAddOnPredefined = false;
-            if (Convert.ToInt32(notificationId) >= 1001 && Convert.ToInt32(notificationId) <= 10000)
+            if (Convert.ToInt32(notificationId) >= PluginConstant.PredefinedAddOnStartRange && Convert.ToInt32(notificationId) <= PluginConstant.PredefinedAddOnEndRange)
             {
                 isAddOnPredefined = true;
             }
