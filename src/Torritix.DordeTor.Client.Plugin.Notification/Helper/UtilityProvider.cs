@@ -209,23 +209,23 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
 
         public Models.CustomLocale GetAddOnWacInfoDetails(string NotificationId)
         {
-            Models.CustomLocale? notificationJson = null;
+            Models.CustomLocale? customLocale = null;
             try
             {
                 string saLanguage = _notificationHelper.DependentPluginObject.CentralDataStore.GetAppSettingsValueAsync(EAppSetting.Locale).GetAsyncResult();
                 var installDetails = _notificationHelper.DependentPluginObject.CentralDataStore.GetInstallDetailsAsync().GetAsyncResult();
-                string saServiceData = FolderPath.GetFolderPath(EFeaurePath.SCRIPT, installDetails?.ProgramDataDir);
+                string scriptFolderPath = FolderPath.GetFolderPath(EFeaurePath.SCRIPT, installDetails?.ProgramDataDir);
                 saLanguage = !string.IsNullOrWhiteSpace(saLanguage) ? saLanguage : "en-US";
-                string fileContent = System.IO.File.ReadAllText(System.IO.Path.Combine(saServiceData, NotificationId, $"{saLanguage}.json"));
+                string fileContent = System.IO.File.ReadAllText(System.IO.Path.Combine(scriptFolderPath, NotificationId, $"{saLanguage}.json"));
                 var converterOptions = JsonSerializerOptionsUtility.JsonSerializeConverterOptions();
-                notificationJson = System.Text.Json.JsonSerializer.Deserialize<Models.CustomLocale>(fileContent, converterOptions);
+                customLocale = System.Text.Json.JsonSerializer.Deserialize<Models.CustomLocale>(fileContent, converterOptions);
             }
             catch (Exception ex)
             {
-                notificationJson = null;
+                customLocale = null;
                 Logger.Error("Exception occurred while Deserialize Json File to CustomLocale object :" + ex.Message);
             }
-            return notificationJson;
+            return customLocale;
         }
         /// <summary>
         /// returns the dynamic data from DCSA summary file based on tha table name
@@ -531,8 +531,8 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
             Logger.Info($"Script with {config.NotificationId} : Addon life cycle finishes.Hence deleting physical files");
 
             var installDetails = _notificationHelper.DependentPluginObject.CentralDataStore.GetInstallDetailsAsync().GetAsyncResult();
-            var saServiceData = FolderPath.GetFolderPath(EFeaurePath.SCRIPT, installDetails.ProgramDataDir);
-            DeleteFiles(System.IO.Path.Combine(saServiceData, config.NotificationId));
+            var scriptFolderPath = FolderPath.GetFolderPath(EFeaurePath.SCRIPT, installDetails.ProgramDataDir);
+            DeleteFiles(System.IO.Path.Combine(scriptFolderPath, config.NotificationId));
 
             return actionResult;
         }
@@ -790,8 +790,8 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
                 MessageTracker.Register(EMessageTrackerkey.OsRecoveryPreSetup, OsRecoveryPresetupTimeoutResponse, 600);
                 OsRecovery.PreSetupAsync(requestId, true);
 
-                bool retVal = autoResetEvent.WaitOne(800000);
-                osRecoveryPreSetUpResult.ErrorOccured = !retVal;
+                bool isSignaled = autoResetEvent.WaitOne(800000);
+                osRecoveryPreSetUpResult.ErrorOccured = !isSignaled;
                 return osRecoveryPreSetUpResult;
             }
             catch (Exception ex)
@@ -1075,8 +1075,8 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
             if (response.Progress == 100 && response.ResponseData != null)
             {
                 osRecoveryPreSetUpResult.IsOsPluginInstalled = true;
-                var handler = response.ResponseData as OsRecoveryDetails;
-                osRecoveryPreSetUpResult.Result = MapOsRecoveryPreSetUpResult(handler);
+                var recoveryDetails = response.ResponseData as OsRecoveryDetails;
+                osRecoveryPreSetUpResult.Result = MapOsRecoveryPreSetUpResult(recoveryDetails);
                 ResetOsRecoveryPreSetUp(unloadExternalPluginRequired);
                 return;
             }
@@ -1102,16 +1102,16 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
             }
         }
 
-        private static KeyValuePair<string, string> FindKeyValueInAddOnData(List<object> addonData, string key, out int findPostion)
+        private static KeyValuePair<string, string> FindKeyValueInAddOnData(List<object> addonData, string key, out int findPosition)
         {
-            findPostion = -1;
+            findPosition = -1;
 
-            for (int item = 0; item < addonData.Count; item++)
+            for (int index = 0; index < addonData.Count; index++)
             {
-                var dataObject = System.Text.Json.JsonSerializer.Deserialize<KeyValuePair<string, string>>(addonData[item].ToString());
+                var dataObject = System.Text.Json.JsonSerializer.Deserialize<KeyValuePair<string, string>>(addonData[index].ToString());
                 if (dataObject.Key == key)
                 {
-                    findPostion = item;
+                    findPosition = index;
                     return dataObject;
                 }
             }
