@@ -22,7 +22,7 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
         private readonly ILogger _logger = LogManager.GetLogger(typeof(DbDataRestore));
         private readonly EncryptionDecryption EncryptionDecryption = new();
 
-        private IUnitOfWork<DataAccessService> UnitOfWorkNftDb { get; set; }
+        private IUnitOfWork<DataAccessService> UnitOfWorkNewDb { get; set; }
         private IUnitOfWork<NotificationDBUpgrade> UnitOfWorkOldDb { get; set; }
         private IDynamicCodeExecutor DynamicCodeExecutor { get; set; }
         private IDataAccessService DataAccessService { get; set; }
@@ -55,7 +55,7 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
             try
             {
                 _logger.Info($"starting the upgrade");
-                UnitOfWorkNftDb = dataAccessService.UnitOfWork; /// here it create the new database migration as we know we are executing the next
+                UnitOfWorkNewDb = dataAccessService.UnitOfWork; /// here it create the new database migration as we know we are executing the next
                 /// version 
                 DynamicCodeExecutor = dynamicCodeExecutor;
                 InbuiltPath = csxPath;
@@ -154,15 +154,15 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
                 {
                     _logger.Info("found data");
 
-                    UnitOfWorkNftDb.BeginTransaction();
+                    UnitOfWorkNewDb.BeginTransaction();
                     foreach (NotificationDatabaseUpgrade.Notification.Entities.AddOnNotification item in addonDefArr)
                     {
                         Entities.AddOnNotification entities = new Entities.AddOnNotification();
                         item.CopyTo(entities);
                        
-                        UnitOfWorkNftDb.Repository<Entities.AddOnNotification>().Create(entities);
+                        UnitOfWorkNewDb.Repository<Entities.AddOnNotification>().Create(entities);
                     }
-                    UnitOfWorkNftDb.CommitTransaction();
+                    UnitOfWorkNewDb.CommitTransaction();
                     _logger.Info("All done for add on def");
                 }
 
@@ -171,7 +171,7 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
             {
                 _logger.Error($"Exception occurred while AddOnNotificationUpgrade DbUpgrade: {ex.Message}");
                 _logger.Debug(ex.StackTrace);
-                UnitOfWorkNftDb.RollbackTransaction();
+                UnitOfWorkNewDb.RollbackTransaction();
                 UnitOfWorkOldDb.RollbackTransaction();
                 throw;
             }
