@@ -35,9 +35,9 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
         {
             Globals = globals;
 
-            var (file, cardFileName) = notificationHelper.DependentPluginObject.PolicyManager.GetWacAndCardFileNameAsync().GetAsyncResult(false);
+            var (wacFileName, cardFileName) = notificationHelper.DependentPluginObject.PolicyManager.GetWacAndCardFileNameAsync().GetAsyncResult(false);
 
-            InBuiltCSXFileName = file;
+            InBuiltCSXFileName = wacFileName;
             InBuiltCardCsxFileName = cardFileName;
         }
 
@@ -146,21 +146,21 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
             {
                 _logger.Info($"doing for addon definistion");
                 UnitOfWorkOldDb.BeginTransaction();
-                List<NotificationDatabaseUpgrade.Notification.Entities.AddOnNotification> addonDefArr = UnitOfWorkOldDb.Repository<NotificationDatabaseUpgrade.Notification.Entities.AddOnNotification>().Read().ToList();
+                List<NotificationDatabaseUpgrade.Notification.Entities.AddOnNotification> oldAddOnNotifications = UnitOfWorkOldDb.Repository<NotificationDatabaseUpgrade.Notification.Entities.AddOnNotification>().Read().ToList();
                 UnitOfWorkOldDb.CommitTransaction();
                 
                 
-                if (addonDefArr != null)
+                if (oldAddOnNotifications != null)
                 {
                     _logger.Info("found data");
 
                     UnitOfWorkNewDb.BeginTransaction();
-                    foreach (NotificationDatabaseUpgrade.Notification.Entities.AddOnNotification item in addonDefArr)
+                    foreach (NotificationDatabaseUpgrade.Notification.Entities.AddOnNotification item in oldAddOnNotifications)
                     {
-                        Entities.AddOnNotification entities = new Entities.AddOnNotification();
-                        item.CopyTo(entities);
+                        Entities.AddOnNotification addOnNotification = new Entities.AddOnNotification();
+                        item.CopyTo(addOnNotification);
                        
-                        UnitOfWorkNewDb.Repository<Entities.AddOnNotification>().Create(entities);
+                        UnitOfWorkNewDb.Repository<Entities.AddOnNotification>().Create(addOnNotification);
                     }
                     UnitOfWorkNewDb.CommitTransaction();
                     _logger.Info("All done for add on def");
@@ -187,24 +187,24 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
             {
                 _logger.Info($"Notification db upgrade method");
                 UnitOfWorkOldDb.BeginTransaction();
-                List<NotificationDatabaseUpgrade.Notification.Entities.NotificationDetails> notificationArr = UnitOfWorkOldDb.Repository<NotificationDatabaseUpgrade.Notification.Entities.NotificationDetails>().Read().ToList();
+                List<NotificationDatabaseUpgrade.Notification.Entities.NotificationDetails> oldNotifications = UnitOfWorkOldDb.Repository<NotificationDatabaseUpgrade.Notification.Entities.NotificationDetails>().Read().ToList();
                 UnitOfWorkOldDb.CommitTransaction();
 
-                if (notificationArr != null)
+                if (oldNotifications != null)
                 {
-                    _logger.Info($"daat found {notificationArr.Count}");
-                    foreach (NotificationDatabaseUpgrade.Notification.Entities.NotificationDetails item in notificationArr)
+                    _logger.Info($"daat found {oldNotifications.Count}");
+                    foreach (NotificationDatabaseUpgrade.Notification.Entities.NotificationDetails item in oldNotifications)
                     {
                         _logger.Info($"{item.NotificationType} and {item.NotificationTypeId}");
 
-                        NotificationBehavior nftobj = null;
+                        NotificationBehavior notificationBehavior = null;
 
                         // here we check only Notification type becouse we only have the one type of the nft only but code have
                         // 18 different
                         if (item.NotificationType == NotificationType.DordeTor.ToString())
                         {
                             string actionPath = Path.Combine(InbuiltPath, InBuiltCSXFileName);
-                            nftobj = DynamicCodeExecutor.ExecuteNotificationScriptAsync(actionPath, Globals, item.Name, item.AdditionalId).ConfigureAwait(false).GetAwaiter().GetResult();
+                            notificationBehavior = DynamicCodeExecutor.ExecuteNotificationScriptAsync(actionPath, Globals, item.Name, item.AdditionalId).ConfigureAwait(false).GetAwaiter().GetResult();
                         }
                         else
                         {
@@ -212,37 +212,37 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
 
                             Globals.Action = new() { NextMethodToExecute = "NotificationBehavior" };
 
-                            string NotificationCode = Path.Combine(actionPath, item.NotificationTypeId, PluginConstant.CodeFileName); ;
+                            string codeFilePath = Path.Combine(actionPath, item.NotificationTypeId, PluginConstant.CodeFileName);
 
-                            if (!File.Exists(NotificationCode))
+                            if (!File.Exists(codeFilePath))
                             {
                                 continue;
                             }
-                            nftobj = DynamicCodeExecutor.ExecuteCodeAsync(NotificationCode, Globals).ConfigureAwait(false).GetAwaiter().GetResult() as NotificationBehavior;
+                            notificationBehavior = DynamicCodeExecutor.ExecuteCodeAsync(codeFilePath, Globals).ConfigureAwait(false).GetAwaiter().GetResult() as NotificationBehavior;
                         }
 
-                        if (nftobj == null)
+                        if (notificationBehavior == null)
                         {
                             continue;
                         }
 
-                        if (Enum.TryParse(item.Status, out ENotificationStatus poststaus))
+                        if (Enum.TryParse(item.Status, out ENotificationStatus notificationStatus))
                         {
-                            nftobj.Status = poststaus;
+                            notificationBehavior.Status = notificationStatus;
                         }
-                        nftobj.CreatedTime = item.CreatedTime.ConvertToSystemDateTimeFromUnixTimeStamp();
-                        nftobj.ModifiedDate = item.ModifiedTime.ConvertToSystemDateTimeFromUnixTimeStamp();
-                        long? queueid = DataAccessService.SaveNotificationQueue(nftobj);
-                        nftobj.QueueId = queueid.GetValueOrDefault();
+                        notificationBehavior.CreatedTime = item.CreatedTime.ConvertToSystemDateTimeFromUnixTimeStamp();
+                        notificationBehavior.ModifiedDate = item.ModifiedTime.ConvertToSystemDateTimeFromUnixTimeStamp();
+                        long? queueid = DataAccessService.SaveNotificationQueue(notificationBehavior);
+                        notificationBehavior.QueueId = queueid.GetValueOrDefault();
 
-                        HandleTakeOver(nftobj, queueid, item.QueueId);
+                        HandleTakeOver(notificationBehavior, queueid, item.QueueId);
 
-                        HandleCardInfoAsync(nftobj).ConfigureAwait(false).GetAwaiter().GetResult();
+                        HandleCardInfoAsync(notificationBehavior).ConfigureAwait(false).GetAwaiter().GetResult();
                         /// here we update the data value to New Db for dashboard display
                         _logger.Info($"card and take over done now updating");
-                        DataAccessService.UpdateNotificationQueueStatus(queueid.GetValueOrDefault(), nftobj.Status, item.IsClicked, item.IsShownToUser);
-                        DataAccessService.UpdateNotificationStatus(queueid.GetValueOrDefault(), nftobj.Status, item.AdditionalId);
-                        _logger.Info($"All done for nft {nftobj.NotificationTypeId}");
+                        DataAccessService.UpdateNotificationQueueStatus(queueid.GetValueOrDefault(), notificationBehavior.Status, item.IsClicked, item.IsShownToUser);
+                        DataAccessService.UpdateNotificationStatus(queueid.GetValueOrDefault(), notificationBehavior.Status, item.AdditionalId);
+                        _logger.Info($"All done for nft {notificationBehavior.NotificationTypeId}");
 
                     }
                     _logger.Info($"All done for db upgrade");
@@ -257,9 +257,9 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
             }
         }
 
-        private void HandleTakeOver(NotificationBehavior nftobj, long? queueid, long oldQueueId)
+        private void HandleTakeOver(NotificationBehavior notificationBehavior, long? queueid, long oldQueueId)
         {
-            if (nftobj.IsTakeOver)
+            if (notificationBehavior.IsTakeOver)
             {
                 if (queueid > 0)
                 {
@@ -273,11 +273,11 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
                         {
                             var details = new TakeOverNotificationDetails
                             {
-                                NotificationId = nftobj.NotificationTypeId,
-                                Category = nftobj.Category,
-                                NotificationType = nftobj.NotificationType,
+                                NotificationId = notificationBehavior.NotificationTypeId,
+                                Category = notificationBehavior.Category,
+                                NotificationType = notificationBehavior.NotificationType,
                                 ActionTaken = actionTaken,
-                                Priority = nftobj.Priority
+                                Priority = notificationBehavior.Priority
                             };
                             DataAccessService.SaveTakeOverNotificationDetails(details, "");
                             DataAccessService.UpdateTakeoverStatusByQueueId(queueid.GetValueOrDefault(), details.ActionTaken);
@@ -287,18 +287,18 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
             }
         }
 
-        private async Task HandleCardInfoAsync(NotificationBehavior nftobj)
+        private async Task HandleCardInfoAsync(NotificationBehavior notificationBehavior)
         {
-            if (nftobj.IsCard)
+            if (notificationBehavior.IsCard)
             {
                 CardDetails cardDetails = new CardDetails();
 
-                if (nftobj.NotificationType is NotificationType.DordeTor or NotificationType.InBuilt)
+                if (notificationBehavior.NotificationType is NotificationType.DordeTor or NotificationType.InBuilt)
                 {
                     var cardfilePath = Path.Combine(InbuiltPath, InBuiltCardCsxFileName);
 
                     _logger.Debug("Saving Card Details while pushing WAC notification");
-                    cardDetails = await DynamicCodeExecutor.CardDetailsScriptAsync(cardfilePath, Globals, nftobj.Name, nftobj.AdditionalId);
+                    cardDetails = await DynamicCodeExecutor.CardDetailsScriptAsync(cardfilePath, Globals, notificationBehavior.Name, notificationBehavior.AdditionalId);
                     if (cardDetails == null)
                     {
                         return;
@@ -310,13 +310,13 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
                     string actionPath = FolderPath.GetFolderPath(EFeaurePath.TorritixNotifications, Globals.InstallDetails?.ProgramDataDir);
                     Globals.Action = new() { NextMethodToExecute = "CardDetails" };
 
-                    string NotificationCode = Path.Combine(actionPath, nftobj.NotificationTypeId, PluginConstant.CodeFileName);
+                    string codeFilePath = Path.Combine(actionPath, notificationBehavior.NotificationTypeId, PluginConstant.CodeFileName);
 
-                    CardDetails card = await DynamicCodeExecutor.ExecuteCodeAsync(NotificationCode, Globals) as CardDetails;
+                    CardDetails card = await DynamicCodeExecutor.ExecuteCodeAsync(codeFilePath, Globals) as CardDetails;
                     cardDetails.AdditionalData = card?.AdditionalData;
                 }
                 _logger.Info($"all done for card");
-                cardDetails.QueueId = nftobj.QueueId;
+                cardDetails.QueueId = notificationBehavior.QueueId;
                 DataAccessService.SaveCardDetails(cardDetails);
             }
         }
@@ -331,10 +331,10 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
             {
                 string folderName = "DordeTorDbBackup";
 
-                string folderpath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), folderName, "NotificationManager.db");
-                if (File.Exists(folderpath))
+                string oldDbFilePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), folderName, "NotificationManager.db");
+                if (File.Exists(oldDbFilePath))
                 {
-                    File.Delete(folderpath);
+                    File.Delete(oldDbFilePath);
                 }
             }
             catch (Exception ex)
