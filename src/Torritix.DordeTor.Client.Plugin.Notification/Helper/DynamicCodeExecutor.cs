@@ -259,25 +259,25 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
                 using (var runspacePool = RunspaceFactory.CreateRunspacePool())
                 {
                     runspacePool.Open();
-                    using (var posh = PowerShell.Create())
+                    using (var powerShell = PowerShell.Create())
                     {
                         string errorMsg = string.Empty;
-                        posh.RunspacePool = runspacePool;
+                        powerShell.RunspacePool = runspacePool;
 
-                        posh.AddCommand("Add-Type").AddParameter("Path", @"Torritix.DordeTor.Client.Utilities.dll");
-                        posh.AddCommand("Add-Type").AddParameter("Path", @"Torritix.DordeTor.Client.DomainModel.dll");
-                        posh.AddCommand("Add-Type").AddParameter("Path", @"Torritix.DordeTor.Client.Plugin.Notification.dll");
-                        posh.AddScript(scriptContents);
-                        posh.AddParameter("Globals", globals);
+                        powerShell.AddCommand("Add-Type").AddParameter("Path", @"Torritix.DordeTor.Client.Utilities.dll");
+                        powerShell.AddCommand("Add-Type").AddParameter("Path", @"Torritix.DordeTor.Client.DomainModel.dll");
+                        powerShell.AddCommand("Add-Type").AddParameter("Path", @"Torritix.DordeTor.Client.Plugin.Notification.dll");
+                        powerShell.AddScript(scriptContents);
+                        powerShell.AddParameter("Globals", globals);
 
                         PSDataCollection<PSObject> outputCollection = new PSDataCollection<PSObject>();
 
-                        posh.Streams.Error.DataAdded += (sender, e) =>
+                        powerShell.Streams.Error.DataAdded += (sender, e) =>
                             errorMsg = ((PSDataCollection<ErrorRecord>)sender)[e.Index].ToString();
 
-                        IAsyncResult result = posh.BeginInvoke<PSObject, PSObject>(null, outputCollection);
+                        IAsyncResult result = powerShell.BeginInvoke<PSObject, PSObject>(null, outputCollection);
 
-                        posh.EndInvoke(result);
+                        powerShell.EndInvoke(result);
 
                         foreach (var val in outputCollection)
                         {
@@ -286,7 +286,7 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
                                 response = val.BaseObject;
                             }
                         }
-                        posh.Commands.Clear();
+                        powerShell.Commands.Clear();
                         return (errorMsg, response);
 
                     }
