@@ -596,7 +596,7 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
                     var history = ToastNotificationManager.History;
                     if (history != null)
                     {
-                        history.Remove(notificationQueueId.ToString(), notificationTypeId, "TorritixInc.TorritixDordeTorforPCs_htrsf667h5kn2!App");
+                        history.Remove(notificationQueueId.ToString(), notificationTypeId, PluginConstant.NotificationAppId);
                     }
                 }
             }
