@@ -807,9 +807,9 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
                     iterator = 0;
                     return response;
                 }
-                ActionResult baseObj = (ActionResult)response;
-                globals.Action = baseObj;
-                if (!HandleDbOperations(notificationTypeId, response, baseObj))
+                ActionResult actionResult = (ActionResult)response;
+                globals.Action = actionResult;
+                if (!HandleDbOperations(notificationTypeId, response, actionResult))
                 {
                     return null;
                 }
@@ -1127,12 +1127,12 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
                     ProcessCustomAddonsAsync(false).GetAsyncResult();
                     Logger.Info("Add on process done");
                     INotificationDBUpgrade notificationDBUpgrade = UnityResolver.Instance.ServiceProvider.GetService<INotificationDBUpgrade>();
-                    Globals gobals = _notificationHelper.NotificationProcessor.GetGlobalsAsync().ConfigureAwait(false).GetAwaiter().GetResult();
+                    Globals globals = _notificationHelper.NotificationProcessor.GetGlobalsAsync().ConfigureAwait(false).GetAwaiter().GetResult();
 
-                    DbDataRestore dbDataRestore = new DbDataRestore(gobals, _notificationHelper);
-                    if (!dbDataRestore.FullPackageDBUpgrade(_notificationHelper.DynamicCodeExecutor, gobals, inBuiltFolder, _notificationHelper.DataAccessService, notificationDBUpgrade))
+                    DbDataRestore dbDataRestore = new DbDataRestore(globals, _notificationHelper);
+                    if (!dbDataRestore.FullPackageDBUpgrade(_notificationHelper.DynamicCodeExecutor, globals, inBuiltFolder, _notificationHelper.DataAccessService, notificationDBUpgrade))
                     {
-                        dbDataRestore.FullPackageDBUpgrade(_notificationHelper.DynamicCodeExecutor, gobals, inBuiltFolder, _notificationHelper.DataAccessService, notificationDBUpgrade);
+                        dbDataRestore.FullPackageDBUpgrade(_notificationHelper.DynamicCodeExecutor, globals, inBuiltFolder, _notificationHelper.DataAccessService, notificationDBUpgrade);
                     }
                 }
                 else if (upgradingFrom >= new Version(4, 0) && upgradingFrom < new Version(4, 5) && previousVersion >= new Version(4, 5))
@@ -2051,23 +2051,23 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
             _notificationHelper.DataAccessService.UpdateAddOnDefinition(response, notificationTypeId);
         }
 
-        private bool HandleDbOperations(string notificationTypeId, object response, ActionResult baseObj)
+        private bool HandleDbOperations(string notificationTypeId, object response, ActionResult actionResult)
         {
             bool returnVal = false;
-            switch (baseObj?.LastMethodExecuted)
+            switch (actionResult?.LastMethodExecuted)
             {
                 case nameof(ResultType.AddOnInput):
                     returnVal = _notificationHelper.DataAccessService.SaveAddOnDefinition((NotificationInput)response, notificationTypeId);
                     break;
                 case nameof(ResultType.NotificationBehavior):
-                    returnVal = _notificationHelper.DataAccessService.UpdateAddOnDefinition(baseObj, notificationTypeId);
-                    if (returnVal && baseObj.LastMethodExecutedStatus && baseObj is NotificationBehavior obj)
+                    returnVal = _notificationHelper.DataAccessService.UpdateAddOnDefinition(actionResult, notificationTypeId);
+                    if (returnVal && actionResult.LastMethodExecutedStatus && actionResult is NotificationBehavior notificationBehavior)
                     {
-                        _notificationHelper.NotificationProcessor.ProcessNotificationAsync(obj).ConfigureAwait(false).GetAwaiter().GetResult();
+                        _notificationHelper.NotificationProcessor.ProcessNotificationAsync(notificationBehavior).ConfigureAwait(false).GetAwaiter().GetResult();
                     }
                     break;
                 default:
-                    returnVal = _notificationHelper.DataAccessService.UpdateAddOnDefinition(baseObj, notificationTypeId);
+                    returnVal = _notificationHelper.DataAccessService.UpdateAddOnDefinition(actionResult, notificationTypeId);
                     break;
             }
             return returnVal;
@@ -2117,9 +2117,9 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
         {
             try
             {
-                Globals svc = _notificationHelper.NotificationProcessor.GetGlobalsAsync(isbuttonclick, null).ConfigureAwait(false).GetAwaiter().GetResult();
-                DateTime installedDate = svc.InstallDetails.InstallDateTime;
-                DateTime oobeDate = svc.DeviceDetails.OOBEDate;
+                Globals globals = _notificationHelper.NotificationProcessor.GetGlobalsAsync(isbuttonclick, null).ConfigureAwait(false).GetAwaiter().GetResult();
+                DateTime installedDate = globals.InstallDetails.InstallDateTime;
+                DateTime oobeDate = globals.DeviceDetails.OOBEDate;
                 var lastRunScanTime = _notificationHelper.DependentPluginObject.CentralDataStore.GetLastHwScanTimeAsync().ConfigureAwait(false).GetAwaiter().GetResult();
 
                 if (lastRunScanTime > 0)
@@ -2204,16 +2204,16 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
 
         }
 
-        private bool SaveFileCheckSum(List<CabFileDetails> fildeDetails)
+        private bool SaveFileCheckSum(List<CabFileDetails> fileDetails)
         {
             bool status = false;
             try
             {
-                if (fildeDetails != null)
+                if (fileDetails != null)
                 {
                     List<FileCheckSum> fileCheckSums = new List<FileCheckSum>();
 
-                    foreach (var item in fildeDetails)
+                    foreach (var item in fileDetails)
                     {
                         string notificationId = item.NotificationId;
                         foreach (var fileItem in item.Files)
@@ -2297,10 +2297,10 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
 
         private void TriggerScriptMethodWithoutLoading(Globals globals)
         {
-            ScriptState scirptState = (ScriptState)globals.Action.ScriptState;
-            ActionResult baseObj = (ActionResult)_notificationHelper.DynamicCodeExecutor.InvokeMethod(scirptState, globals);
-            baseObj.ScriptState = scirptState;
-            globals.Action = baseObj;
+            ScriptState scriptState = (ScriptState)globals.Action.ScriptState;
+            ActionResult actionResult = (ActionResult)_notificationHelper.DynamicCodeExecutor.InvokeMethod(scriptState, globals);
+            actionResult.ScriptState = scriptState;
+            globals.Action = actionResult;
         }
 
         private bool IsAddOnValidForProcess(AddOnNotification obj, bool IsRequestedByIOT)
