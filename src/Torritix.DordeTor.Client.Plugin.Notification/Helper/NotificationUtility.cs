@@ -63,7 +63,7 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
         /// <summary>
         /// Counter of recursive script executions
         /// </summary>
-        private int iterator = 0;
+        private int recursiveExecutionCount = 0;
 
         private bool isbuttonclick;
 
@@ -215,13 +215,13 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
 
         private int GetDownloadRetryCount()
         {
-            int maxDownloadRetryCount;
-            bool isparsed = int.TryParse(_notificationHelper.DataAccessService.GetAppSettingValue(EAppSetting.AddOnDownloadRetryCount), out maxDownloadRetryCount);
+            int downloadRetryCount;
+            bool isparsed = int.TryParse(_notificationHelper.DataAccessService.GetAppSettingValue(EAppSetting.AddOnDownloadRetryCount), out downloadRetryCount);
 
             if (isparsed)
             {
-                Logger.Debug($"Download retry count {maxDownloadRetryCount}.");
-                return maxDownloadRetryCount;
+                Logger.Debug($"Download retry count {downloadRetryCount}.");
+                return downloadRetryCount;
             }
             else
             {
@@ -231,9 +231,9 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
 
         private void CheckDownloadRetryCountAndRegisterForNetworkAvailable()
         {
-            int maxDownloadRetryCount = GetDownloadRetryCount();
+            int downloadRetryCount = GetDownloadRetryCount();
 
-            if (maxDownloadRetryCount <= maxAddOnDownloadRetryCount)
+            if (downloadRetryCount <= maxAddOnDownloadRetryCount)
             {
                 RegisterandProcessNetworkAvailableNotifications();
             }
@@ -787,14 +787,14 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
             object response = null;
             try
             {
-                iterator++;
-                if (iterator >= 50)
+                recursiveExecutionCount++;
+                if (recursiveExecutionCount >= 50)
                 {
                     string errormsg = "Script exection has exceeded the number of recursions. Hence aborting.";
                     Logger.Error(errormsg);
                     globals.Action.ErrorMessage = errormsg;
                     UpdateFailureInDb(globals, notificationTypeId);
-                    iterator = 0;
+                    recursiveExecutionCount = 0;
                     return response;
                 }
                 response = await ExecuteCodeScriptAsync(scriptPath, globals);
@@ -804,7 +804,7 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
                     Logger.Info(errorMsg);
                     globals.Action.ErrorMessage = errorMsg;
                     UpdateFailureInDb(globals, notificationTypeId);
-                    iterator = 0;
+                    recursiveExecutionCount = 0;
                     return response;
                 }
                 ActionResult actionResult = (ActionResult)response;
@@ -822,7 +822,7 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
             {
                 Logger.Error($"Error occured while HandleScriptExecutionAsync: {ex.Message}");
             }
-            iterator = 0;
+            recursiveExecutionCount = 0;
             return response;
         }
 
@@ -1263,10 +1263,10 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
         /// <param name="notificationBehavior">The notification behavior.</param>
         public void RegisterForNotificationTimeOut(NotificationBehavior notificationBehavior)
         {
-            if (notificationBehavior != null && Enum.TryParse(notificationBehavior.Name, out ENotificationName ENotificationName))
+            if (notificationBehavior != null && Enum.TryParse(notificationBehavior.Name, out ENotificationName eNotificationName))
             {
                 Logger.Debug($"Notification timeout registration : {notificationBehavior.Name}");
-                switch (ENotificationName)
+                switch (eNotificationName)
                 {
                     case ENotificationName.ScheduleScanOneDaySnoozeNotification:
                     case ENotificationName.ScheduleScanTwoDaySnoozeNotification:
@@ -1341,21 +1341,21 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
             {
                 NotificationBehavior notificationBehavior = (NotificationBehavior)state;
 
-                if (notificationBehavior != null && Enum.TryParse(notificationBehavior.Name, out ENotificationName ENotificationName))
+                if (notificationBehavior != null && Enum.TryParse(notificationBehavior.Name, out ENotificationName eNotificationName))
                 {
                     Logger.Debug($"Notification timeout event triggered : {notificationBehavior.Name}");
-                    switch (ENotificationName)
+                    switch (eNotificationName)
                     {
                         case ENotificationName.RunPassiveScanLaterFreshInstallNotification:
                         case ENotificationName.RunPassiveScanLaterTwoDaySnoozeNotification:
-                            _notificationHelper.DependentPluginObject.IotPlugin.RunPassiveScanOnRunNowButtonClickAsync(ENotificationName).ConfigureAwait(false).GetAwaiter().GetResult();
+                            _notificationHelper.DependentPluginObject.IotPlugin.RunPassiveScanOnRunNowButtonClickAsync(eNotificationName).ConfigureAwait(false).GetAwaiter().GetResult();
                             SetNotificationStatusAsCompleted(notificationBehavior.QueueId.ToString());
                             break;
                         case ENotificationName.ScheduleScanOneDaySnoozeNotification:
                         case ENotificationName.ScheduleScanTwoDaySnoozeNotification:
                         case ENotificationName.ScheduleScanFreshInstallNotification:
                             SetNotificationStatusAsCompleted(notificationBehavior.QueueId.ToString());
-                            _notificationHelper.DependentPluginObject.ScheduleScan.TriggerScheduleScanAsync(ENotificationName).ConfigureAwait(false).GetAwaiter().GetResult();
+                            _notificationHelper.DependentPluginObject.ScheduleScan.TriggerScheduleScanAsync(eNotificationName).ConfigureAwait(false).GetAwaiter().GetResult();
                             break;
                     }
                 }
@@ -1496,9 +1496,9 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
 
             _notificationHelper.DataAccessService.DeleteAppSettingValue(EAppSetting.DownloadCabOnNetworkAvailable);
 
-            int maxDownloadRetryCount = GetDownloadRetryCount() + 1;
-            Logger.Debug($"Download retry count increased to: {maxDownloadRetryCount}");
-            _notificationHelper.DataAccessService.SaveAppSettingValue(EAppSetting.AddOnDownloadRetryCount, maxDownloadRetryCount.ToString());
+            int downloadRetryCount = GetDownloadRetryCount() + 1;
+            Logger.Debug($"Download retry count increased to: {downloadRetryCount}");
+            _notificationHelper.DataAccessService.SaveAppSettingValue(EAppSetting.AddOnDownloadRetryCount, downloadRetryCount.ToString());
 
             string notificationTypeIds = _notificationHelper.DataAccessService.GetAppSettingValue(EAppSetting.NotificationTypeIdForNetworkAvailable);
             if (string.IsNullOrWhiteSpace(notificationTypeIds))
@@ -1780,10 +1780,10 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
 
         private bool IsNotificationSettingsEnabled()
         {
-            bool isDisabled = this.IsNotificationsEnabledInSystem();
-            Logger.Debug($"Is notification settings disabled: {isDisabled}");
+            bool isEnabled = this.IsNotificationsEnabledInSystem();
+            Logger.Debug($"Is notification settings disabled: {isEnabled}");
 
-            return isDisabled;
+            return isEnabled;
         }
 
         public bool IsNotificationsEnabledInSystem()
@@ -1932,10 +1932,10 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
 
         private void ProcessAllValidNotificationsWhichAreNotShownToUser()
         {
-            IEnumerable<NotificationBehavior> notificationBehaviorListAgain = _notificationHelper.DataAccessService.GetAllValidNotificationsWhichAreNotShownToUser();
-            if (notificationBehaviorListAgain != null)
+            IEnumerable<NotificationBehavior> notificationBehaviorList = _notificationHelper.DataAccessService.GetAllValidNotificationsWhichAreNotShownToUser();
+            if (notificationBehaviorList != null)
             {
-                foreach (NotificationBehavior notificationBehavior in notificationBehaviorListAgain)
+                foreach (NotificationBehavior notificationBehavior in notificationBehaviorList)
                 {
                     Logger.Info($"Processing valid and not shown notifications for: {notificationBehavior.Name}");
                     PushRequiredNotificationsOnceAgain(notificationBehavior);
@@ -1946,12 +1946,12 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
         private void ProcessThirtyDaysNotificatonsJob(object sender, EventManagerArgs e)
         {
             Logger.Debug("Processing for ThirtyDaysNotificatonsJob");
-            IEnumerable<AddOnNotification> predefinedAddons = _notificationHelper.DataAccessService.GetThirtyDaysOldCompletedCustomAddons();
-            if (predefinedAddons != null)
+            IEnumerable<AddOnNotification> completedCustomAddOns = _notificationHelper.DataAccessService.GetThirtyDaysOldCompletedCustomAddons();
+            if (completedCustomAddOns != null)
             {
-                foreach (var addons in predefinedAddons)
+                foreach (var addOn in completedCustomAddOns)
                 {
-                    _notificationHelper.UtilityProvider.DeleteFilesAndChecksum(addons.NotificationId);
+                    _notificationHelper.UtilityProvider.DeleteFilesAndChecksum(addOn.NotificationId);
                 }
             }
             DbDataRestore dbDataRestore = new DbDataRestore(_notificationHelper.NotificationProcessor.GetGlobalsAsync().GetAsyncResult(), _notificationHelper);
@@ -2027,8 +2027,8 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
 
         private void UpdateFailureInDb(Globals globals, string notificationTypeId)
         {
-            AddOnNotification existingObj = _notificationHelper.DataAccessService.GetAddOnNotification(notificationTypeId);
-            if (existingObj == null) return;
+            AddOnNotification existingAddOn = _notificationHelper.DataAccessService.GetAddOnNotification(notificationTypeId);
+            if (existingAddOn == null) return;
 
             ActionResult response = globals.Action;
             response.LastMethodExecutedStatus = false;
@@ -2041,7 +2041,7 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
 
             if (string.IsNullOrWhiteSpace(globals.Action.LastMethodExecuted))
             {
-                globals.Action.LastMethodExecuted = existingObj.LastMethodExecuted;
+                globals.Action.LastMethodExecuted = existingAddOn.LastMethodExecuted;
             }
 
             response.LastMethodExecuted = globals.Action.LastMethodExecuted;
@@ -2192,9 +2192,9 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
                 {
                     CabFileDetails fileDetails = new CabFileDetails() { Files = new List<string>() };
                     fileDetails.NotificationId = Convert.ToString(folderName);
-                    foreach (var directoryName in Directory.GetFiles(new DirectoryInfo(path).FullName, "*", SearchOption.TopDirectoryOnly))
+                    foreach (var filePath in Directory.GetFiles(new DirectoryInfo(path).FullName, "*", SearchOption.TopDirectoryOnly))
                     {
-                        FileInfo info = new FileInfo(directoryName);
+                        FileInfo info = new FileInfo(filePath);
                         fileDetails.Files.Add(info.FullName);
                     }
                     listcabFileDetails.Add(fileDetails);
@@ -2303,66 +2303,66 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
             globals.Action = actionResult;
         }
 
-        private bool IsAddOnValidForProcess(AddOnNotification obj, bool IsRequestedByIOT)
+        private bool IsAddOnValidForProcess(AddOnNotification addOnNotification, bool IsRequestedByIOT)
         {
-            if (obj == null)
+            if (addOnNotification == null)
             {
                 return true;
             }
 
-            if ((obj.AddOnStatus == ENotificationStatus.Completed.ToString()) || (string.Equals(obj.NextMethodToExecute, "None", StringComparison.InvariantCultureIgnoreCase)) || (obj.CurrentNumberOfSuccess != 0 && obj.CurrentNumberOfSuccess >= obj.MaxNumberOfSuccess))
+            if ((addOnNotification.AddOnStatus == ENotificationStatus.Completed.ToString()) || (string.Equals(addOnNotification.NextMethodToExecute, "None", StringComparison.InvariantCultureIgnoreCase)) || (addOnNotification.CurrentNumberOfSuccess != 0 && addOnNotification.CurrentNumberOfSuccess >= addOnNotification.MaxNumberOfSuccess))
             {
-                obj.ErrorMessage = $"AddOn with NotificationId : {obj.NotificationId} life cycle has been Completed as " +
-                    $"AddOn status is {obj.AddOnStatus}," +
-                    $"maximum number of Success is {obj.MaxNumberOfSuccess}," +
-                    $"AddOn Current Number of Success is {obj.CurrentNumberOfSuccess}," +
-                    $"Addon NextMethodToExecute is {obj.NextMethodToExecute}." +
+                addOnNotification.ErrorMessage = $"AddOn with NotificationId : {addOnNotification.NotificationId} life cycle has been Completed as " +
+                    $"AddOn status is {addOnNotification.AddOnStatus}," +
+                    $"maximum number of Success is {addOnNotification.MaxNumberOfSuccess}," +
+                    $"AddOn Current Number of Success is {addOnNotification.CurrentNumberOfSuccess}," +
+                    $"Addon NextMethodToExecute is {addOnNotification.NextMethodToExecute}." +
                     $"Hence Not proceeding further";
-                CleanUpAddOnData(obj.NotificationId, Enum.Parse<ENotificationStatus>(obj.AddOnStatus));
-                PostAddOnDetailsToTorritixBackEnd(obj);
+                CleanUpAddOnData(addOnNotification.NotificationId, Enum.Parse<ENotificationStatus>(addOnNotification.AddOnStatus));
+                PostAddOnDetailsToTorritixBackEnd(addOnNotification);
                 return false;
             }
 
-            if (obj.CurrentNumberOfFailure != 0 && obj.CurrentNumberOfFailure >= obj.MaxNumberOfFailure)
+            if (addOnNotification.CurrentNumberOfFailure != 0 && addOnNotification.CurrentNumberOfFailure >= addOnNotification.MaxNumberOfFailure)
             {
-                obj.ErrorMessage = $"AddOn with NotificationId : {obj.NotificationId} has Failed as " +
-                    $"Maximum Failed Attempt is {obj.MaxNumberOfFailure} " +
-                    $"but AddOn Current Failure Attempt is {obj.CurrentNumberOfFailure}." +
-                    $"Hence Not proceeding further ." + obj.ErrorMessage;
-                obj.AddOnStatus = ENotificationStatus.FailedItemRemediation.ToString();
-                PostAddOnDetailsToTorritixBackEndCheck(obj);
+                addOnNotification.ErrorMessage = $"AddOn with NotificationId : {addOnNotification.NotificationId} has Failed as " +
+                    $"Maximum Failed Attempt is {addOnNotification.MaxNumberOfFailure} " +
+                    $"but AddOn Current Failure Attempt is {addOnNotification.CurrentNumberOfFailure}." +
+                    $"Hence Not proceeding further ." + addOnNotification.ErrorMessage;
+                addOnNotification.AddOnStatus = ENotificationStatus.FailedItemRemediation.ToString();
+                PostAddOnDetailsToTorritixBackEndCheck(addOnNotification);
                 return false;
             }
 
-            if (obj.ExpiryDate < DateTime.Now.ToUnixTimeStamp())
+            if (addOnNotification.ExpiryDate < DateTime.Now.ToUnixTimeStamp())
             {
-                obj.ErrorMessage = $"AddOn with NotificationId : {obj.NotificationId} has Expired " +
-                    $"as expiry date of AddOn was {obj.ExpiryDate.ConvertToSystemDateTimeFromUnixTimeStamp():d MMMM yyyy}";
-                obj.AddOnStatus = ENotificationStatus.Expired.ToString();
-                PostAddOnDetailsToTorritixBackEndCheck(obj);
+                addOnNotification.ErrorMessage = $"AddOn with NotificationId : {addOnNotification.NotificationId} has Expired " +
+                    $"as expiry date of AddOn was {addOnNotification.ExpiryDate.ConvertToSystemDateTimeFromUnixTimeStamp():d MMMM yyyy}";
+                addOnNotification.AddOnStatus = ENotificationStatus.Expired.ToString();
+                PostAddOnDetailsToTorritixBackEndCheck(addOnNotification);
                 return false;
             }
 
             if (IsRequestedByIOT)
             {
-                CleanUpAddOnData(obj.NotificationId, ENotificationStatus.Active);
+                CleanUpAddOnData(addOnNotification.NotificationId, ENotificationStatus.Active);
             }
             return true;
         }
-        private void PostAddOnDetailsToTorritixBackEndCheck(AddOnNotification obj)
+        private void PostAddOnDetailsToTorritixBackEndCheck(AddOnNotification addOnNotification)
         {
-            if (!PostAddOnDetailsToTorritixBackEnd(obj))
+            if (!PostAddOnDetailsToTorritixBackEnd(addOnNotification))
             {
-                if (obj.TorritixBackendUploadRetryCount > 5)
+                if (addOnNotification.TorritixBackendUploadRetryCount > 5)
                 {
-                    ENotificationStatus status = GetNotificationStatusForBackendUpload(obj.NotificationId);
-                    CleanUpAddOnData(obj.NotificationId, status);
+                    ENotificationStatus status = GetNotificationStatusForBackendUpload(addOnNotification.NotificationId);
+                    CleanUpAddOnData(addOnNotification.NotificationId, status);
                 }
             }
             else
             {
-                ENotificationStatus status = GetNotificationStatusForBackendUpload(obj.NotificationId);
-                CleanUpAddOnData(obj.NotificationId, status);
+                ENotificationStatus status = GetNotificationStatusForBackendUpload(addOnNotification.NotificationId);
+                CleanUpAddOnData(addOnNotification.NotificationId, status);
             }
         }
 
@@ -2599,7 +2599,7 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
             }
 
             addOnDetails.Add(UploadAddOnInfoDetails.ErrorMessage.ToString(), addon.ErrorMessage);
-            AddOnDetails obj = new AddOnDetails
+            AddOnDetails addOnInfo = new AddOnDetails
             {
                 Name = addon.AddOnName,
                 ID = addon.NotificationId,
@@ -2610,7 +2610,7 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
             };
 
             Logger.Info($"Sending Data to Torritix backend with message : {addon.ErrorMessage}");
-            return _notificationHelper.UtilityProvider.UploadAddOnInfo(obj);
+            return _notificationHelper.UtilityProvider.UploadAddOnInfo(addOnInfo);
         }
 
         private void HandleNotificationExpiredPersistenceDuration(Torritix.DordeTor.Client.DomainModel.Notification.NotificationBehavior notificationBehaviourObj)
@@ -2631,8 +2631,8 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
         {
             if (notificationBehaviourObj.NotificationType == NotificationType.AddOn)
             {
-                AddOnNotification existingObj = _notificationHelper.DataAccessService.GetAddOnNotification(notificationBehaviourObj.NotificationTypeId);
-                if (existingObj == null) return;
+                AddOnNotification existingAddOn = _notificationHelper.DataAccessService.GetAddOnNotification(notificationBehaviourObj.NotificationTypeId);
+                if (existingAddOn == null) return;
 
                 ActionResult actionResult = new ActionResult
                 {
@@ -2640,9 +2640,9 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
                     ErrorMessage = "WAC Persistence duration expired",
                     NextActionPeriod = ENextActionPeriod.InADay,
                     NextTriggerPointInHours = 25, //The reason for doing this is to increase AddOn job workflow to max by one day. If persistent notification duration is 1 day
-                    LastMethodExecuted = existingObj.LastMethodExecuted,
-                    LastMethodExecutedStatus = existingObj.LastMethodExecutedStatus,
-                    AddOnStatus = (ENotificationStatus)Enum.Parse(typeof(ENotificationStatus), existingObj.AddOnStatus),
+                    LastMethodExecuted = existingAddOn.LastMethodExecuted,
+                    LastMethodExecutedStatus = existingAddOn.LastMethodExecutedStatus,
+                    AddOnStatus = (ENotificationStatus)Enum.Parse(typeof(ENotificationStatus), existingAddOn.AddOnStatus),
                 };
                 _notificationHelper.DataAccessService.UpdateAddOnDefinition(actionResult, notificationBehaviourObj.NotificationTypeId);
             }
@@ -2697,33 +2697,33 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
 
         private void ProcessAllImmediateAddonOlderBy24Hour()
         {
-            var obj = _notificationHelper.DataAccessService.GetImmediateActionAddonOlderBy24Hour();
+            var immediateAddOns = _notificationHelper.DataAccessService.GetImmediateActionAddonOlderBy24Hour();
 
-            if (obj == null || !obj.Any())
+            if (immediateAddOns == null || !immediateAddOns.Any())
             {
                 return;
             }
 
             Logger.Info("Processing Immediate action type addons older by 24 hours");
-            foreach (var notificationId in obj)
+            foreach (var addOn in immediateAddOns)
             {
-                HandleAddOnAsync(notificationId.NotificationId).ConfigureAwait(false).GetAwaiter().GetResult();
+                HandleAddOnAsync(addOn.NotificationId).ConfigureAwait(false).GetAwaiter().GetResult();
             }
         }
         private bool IsDataConsentDisbaled(ENotificationName eNotificationName)
         {
-            bool res = false;
+            bool isDisabled = false;
             bool isConsentEnabled = _notificationHelper.DependentPluginObject.CentralDataStore.GetAppSettingsValueAsync(EAppSetting.ActivatePresence).GetAsyncResult().GetBoolValueFromString(true);
             if (!isConsentEnabled)
             {
                 List<string> notificationNameList = _notificationHelper.DependentPluginObject.PolicyManager.GetFeatureSettingsAsync(EFeatureSettingKeys.CSeriesNotificationsToBeDisabled).GetAsyncResult();
                 if (notificationNameList != null && notificationNameList.Count > 0)
                 {
-                    res = notificationNameList.Contains(eNotificationName.ToString());
+                    isDisabled = notificationNameList.Contains(eNotificationName.ToString());
                 }
             }
 
-            return res;
+            return isDisabled;
         }
 
         private ENotificationStatus GetNotificationStatusForBackendUpload(string notificationId)
@@ -3241,20 +3241,20 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
         /// <param name="queueId">queueId of the notification details.</param>
         public void SetNotificationStatusAsCompleted(string queueId)
         {
-            bool isvalid = long.TryParse(queueId, out long Id);
+            bool isvalid = long.TryParse(queueId, out long queueIdValue);
             if (isvalid)
-                _notificationHelper.DataAccessService.UpdateNotificationQueueStatus(Id, ENotificationStatus.Completed, true, true);
+                _notificationHelper.DataAccessService.UpdateNotificationQueueStatus(queueIdValue, ENotificationStatus.Completed, true, true);
         }
 
         private static readonly string RetailRegistrationUrl = "https://www.vendor.example/support/retail-registration/en-us/";
 
         private bool IsUpgradeVersionSupported(Version previousVersion)
         {
-            var productType = _notificationHelper.DependentPluginObject.CentralDataStore.GetInstallDetailsAsync().GetAsyncResult().ProjectType;
-            Version commercialUpgradeVersion = productType == EProjectType.Consumer ? new Version(3, 11) : new Version(3, 3);
-            Version consumerUpgradeVersion = productType == EProjectType.Consumer ? new Version(4, 6) : new Version(4, 5);
+            var projectType = _notificationHelper.DependentPluginObject.CentralDataStore.GetInstallDetailsAsync().GetAsyncResult().ProjectType;
+            Version minSupportedVersion = projectType == EProjectType.Consumer ? new Version(3, 11) : new Version(3, 3);
+            Version firstUnsupportedVersion = projectType == EProjectType.Consumer ? new Version(4, 6) : new Version(4, 5);
 
-            return previousVersion >= commercialUpgradeVersion && previousVersion < consumerUpgradeVersion;
+            return previousVersion >= minSupportedVersion && previousVersion < firstUnsupportedVersion;
         }
         #endregion Private Functions
     }
