@@ -2188,7 +2188,7 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
             List<CabFileDetails> listcabFileDetails = new List<CabFileDetails>();
             foreach (var path in Directory.GetDirectories(addOnFolder))
             {
-                if (int.TryParse(new DirectoryInfo(path)?.Name, out int folderName) && folderName > 10000)
+                if (int.TryParse(new DirectoryInfo(path)?.Name, out int folderName) && folderName > PluginConstant.PredefinedAddOnEndRange)
                 {
                     CabFileDetails fileDetails = new CabFileDetails() { Files = new List<string>() };
                     fileDetails.NotificationId = Convert.ToString(folderName);
@@ -2468,7 +2468,7 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
         public static bool IsPredefinedAddon(string notificationId)
         {
             int idToInt;
-            if (int.TryParse(notificationId, out idToInt) && idToInt >= 1001 && idToInt <= 10000)
+            if (int.TryParse(notificationId, out idToInt) && idToInt >= PluginConstant.PredefinedAddOnStartRange && idToInt <= PluginConstant.PredefinedAddOnEndRange)
             {
                 return true;
             }
