@@ -515,8 +515,7 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
                 return null;
             }
 
-            notificationBehavior = await _notificationHelper.NotificationProcessor.ProcessNotificationAsync(notificationBehavior, isClickFeedRequired, isSilentPush);
-            return notificationBehavior;
+            return await _notificationHelper.NotificationProcessor.ProcessNotificationAsync(notificationBehavior, isClickFeedRequired, isSilentPush);
         }
 
         public Task<bool> UpdateInBuiltTakeoverNotificationActionAsync(string notificationTypeId, EActionTaken eActionTaken, long queueId)
@@ -984,9 +983,7 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
 
                 if (isSystemInactive)
                 {
-                    systemStateResult = UserNotificationState.SystemIsIdle;
-
-                    return systemStateResult;
+                    return UserNotificationState.SystemIsIdle;
                 }
             }
             catch (Exception ex)
