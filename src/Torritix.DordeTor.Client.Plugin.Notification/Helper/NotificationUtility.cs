@@ -1465,8 +1465,8 @@ namespace Torritix.DordeTor.Client.Plugin.Notification.Helper
                 UnregisterAndRegisterEventForMissingNotification();
             }
 
-            bool shouldRegisterOneHourFreshInstallJob;
-            if (bool.TryParse(_notificationHelper.DataAccessService.GetAppSettingValue(EAppSetting.PushProcessAddonAsyncScheduledJob), out shouldRegisterOneHourFreshInstallJob) && shouldRegisterOneHourFreshInstallJob)
+            bool shouldRegisterProcessAddonAsyncJob;
+            if (bool.TryParse(_notificationHelper.DataAccessService.GetAppSettingValue(EAppSetting.PushProcessAddonAsyncScheduledJob), out shouldRegisterProcessAddonAsyncJob) && shouldRegisterProcessAddonAsyncJob)
             {
                 //on registering process addon aysync job
                 UnregisterAndRegisterEventForProcessAddonAsyncScheduledJob();
